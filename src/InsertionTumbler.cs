@@ -17,6 +17,14 @@ namespace MsLily
         private DNDTumbler DNDLock;
         private PasteTumbler PasteLock;
 
+        public InsertionTumbler(Microsoft.Office.Interop.Word.Application application)
+        {
+            DNDLock = new DNDTumbler(application);
+            PasteLock = new PasteTumbler(application);
+            application.WindowBeforeRightClick += new ApplicationEvents4_WindowBeforeRightClickEventHandler(Handler_WindowBeforeRightClick);
+            application.DocumentChange += new ApplicationEvents4_DocumentChangeEventHandler(Handler_DocumentChange);
+        }
+
         private void Handler_WindowBeforeRightClick(Microsoft.Office.Interop.Word.Selection Sel, ref bool Cancel)
         {
             Tumble(InsertStepType.RightClick, Sel);

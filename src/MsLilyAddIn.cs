@@ -52,6 +52,43 @@ namespace MsLily
 
 
         /// <summary>
+        /// Log first (Log needs its queue), then the settings, the shared objects the handlers use,
+        /// the LilyPond check, Word's events and the selection watcher.
+        /// </summary>
+        private void MsLilyAddIn_Startup(object sender, System.EventArgs e)
+        {
+            LogWriteStartMessages();
+            LoadSettings();
+            docpanels = new System.Collections.Generic.List<MsLilyDoc>();
+            lyexe = new System.Diagnostics.Process();
+            clipbuf_ = new System.Collections.Concurrent.ConcurrentDictionary<string, string>();
+            InsertLock_ = new InsertionTumbler(Application);
+            InsertLock_.Handlers(Handler_PasteEvent, Handler_DNDEvent);
+            winsettings = new MsLilySettings();
+
+            if (CheckLilyPondPath(msl_LyExe))
+            {
+                msl_Disabled = false;
+                CacheLilyPondExe();
+            }
+
+            Application.WindowActivate += new Microsoft.Office.Interop.Word.ApplicationEvents4_WindowActivateEventHandler(Handler_WindowActivate);
+            Application.DocumentOpen += new Microsoft.Office.Interop.Word.ApplicationEvents4_DocumentOpenEventHandler(Handler_DocumentOpen);
+            Application.DocumentBeforeSave += new Microsoft.Office.Interop.Word.ApplicationEvents4_DocumentBeforeSaveEventHandler(Handler_DocumentBeforeSave);
+            Application.DocumentBeforeClose += new Microsoft.Office.Interop.Word.ApplicationEvents4_DocumentBeforeCloseEventHandler(Handler_DocumentBeforeClose);
+            Application.WindowBeforeDoubleClick += new Microsoft.Office.Interop.Word.ApplicationEvents4_WindowBeforeDoubleClickEventHandler(Handler_BeforeDoubleClick);
+
+            SelectionChangeWatcher = new MsLilySelectionWatcher(Application);
+            SelectionChangeWatcher.ProgressChanged += Handler_SelectionChange;
+            SelectionChangeWatcher.Start();
+
+            if (Application.Documents.Count > 0)
+            {
+                Handler_WindowActivate(Application.ActiveDocument, Application.ActiveWindow);
+            }
+        }
+
+        /// <summary>
         /// Order matters: the watcher is stopped first so no selection event fires while temp files
         /// and the process handle go away.
         /// </summary>

@@ -131,6 +131,19 @@ namespace MsLily
             MSL.Log(LogLevels.PanelMonitor, "MsLilyDoc() constructor ends.");
         }
 
+        // Creates the panel and its task pane in this window, and leaves the editors as a Reset does
+        private void InitPanel()
+        {
+            panelControls = new MsLilyPanel(this);
+            display = new DisplayTools();
+            paneltitle = "MsLily";
+            pane = Globals.MsLilyAddIn.CustomTaskPanes.Add(panelControls, paneltitle, win);
+
+            GetControls();
+            AltTextNaming = MSL.AltTextNaming;
+            panelControls.OnButtonReset(null, null);
+        }
+
         public void Dispose()
         {
             Dispose(true);
@@ -2417,6 +2430,55 @@ namespace MsLily
             return true;
         }
 
+        // Compiles the editors and puts the new image in place of the selected MsLily image, under the same tag
+        public bool OnPanelButtonReplace()
+        {
+            MSL.Log(LogLevels.MsLilyDoc, "OnPanelButtonReplace() begins.");
+
+            if (MSL.msl_Disabled)
+            {
+                System.Windows.Forms.MessageBox.Show("MsLily isn't working, probably because she can't find LilyPond." + NL + NL +
+                    "Update the LilyPond Executable path in MsLily Settings, then try again.", "MsLily", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+                return false;
+            }
+
+            Microsoft.Office.Interop.Word.Range target = app.Selection.Range.Duplicate;
+            List<string> tags = new List<string>();
+            if (GetImgTags_NotXML(target, ref tags) < 1)
+            {
+                MSL.LogError("MsLilyDoc::OnPanelButtonReplace()", "No MsLily image is selected - nothing to replace.");
+                return false;
+            }
+            string tag = tags[0];
+            selectionfontsize = (int)target.Font.Size;
+
+            string newfilenamebase = MSL.CompileLyCode(this);
+            if (newfilenamebase.Length < 1 || !File.Exists(newfilenamebase + ".png"))
+            {
+                MSL.LogError("MsLilyDoc::OnPanelButtonReplace()", "OnPanelButtonReplace() halts due to CompileLyCode() error.");
+                MessageBox.Show("There was an error understanding your lilypond text. See the Log. You may have a typo.", "MsLily");
+                return true;
+            }
+
+            // The old image goes, and the new one takes its place under the same tag
+            int position = target.Start;
+            foreach (InlineShape ish in target.InlineShapes)
+            {
+                if (ish.AlternativeText == tag) { position = ish.Range.Start; ish.Delete(); }
+            }
+            foreach (Shape sh in target.ShapeRange)
+            {
+                if (sh.AlternativeText == tag) { position = sh.Anchor.Start; sh.Delete(); }
+            }
+
+            ReplaceVar(tag, LastCodeCompiled);
+            PushImg(newfilenamebase + ".png", tag, doc.Range(position, position));
+            MSL.CleanUpLyTempFiles(newfilenamebase);
+
+            MSL.Log(LogLevels.MsLilyDoc, "OnPanelButtonReplace() ends ok! (true)");
+            return true;
+        }
+
         // Only looks for the first variable of that name
         public string GetVarValue(string tag)
         {
@@ -2911,6 +2973,30 @@ namespace MsLily
             if (disabled) { return; }
 
             OnSelectionChange_AltText(currng, rec);
+        }
+
+        // Loads the code of the MsLily image in the range into the editors. An image whose variable
+        // is not in this doc takes its code from the clipbuf or from the open doc it came from.
+        private void OnSelectionChange_AltText(Microsoft.Office.Interop.Word.Range currng, DocStateRecord rec)
+        {
+            List<string> tags = new List<string>();
+            if (GetImgTags_NotXML(currng, ref tags) < 1)
+            {
+                DisableReplaceButtons();
+                return;
+            }
+
+            string tag = tags[0];
+            if (!VarExists(tag))
+            {
+                string code = FindCodeInClipboard(tag);
+                if (code != null || MSL.Find_CodeForImage(tag, GetDocGUID(tag), ref code))
+                {
+                    PushVar(tag, code);
+                }
+            }
+
+            LoadImageIntoPanel(tag);
         }
 
         // Looks up the code for a pasted image's tag in the clipbuf

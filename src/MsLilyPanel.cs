@@ -14,7 +14,6 @@ namespace MsLily
     using System.Xml.Linq;
     using System.Xml.XPath;
     using WordTools = Microsoft.Office.Tools.Word;
-    using MsLilyStatics;
 
     public class MsLilyPanel : UserControl
     {
@@ -464,6 +463,7 @@ namespace MsLily
             display = new DisplayTools();
 
             this.docobj = obj;
+            this.SnippetMgr = new MsLilySnippetManager();
 
             this.textboxSnippetEditor.LostFocus += this.textboxSnippetEditor_LostFocus;
             this.textboxSnippetEditor.KeyDown += new System.Windows.Forms.KeyEventHandler(this.OnTextBoxKey);
@@ -929,7 +929,7 @@ namespace MsLily
         // Insert Undo
         private void OnButtonInsertUndo(object sender, EventArgs e)
         {
-            this.docobj.OnButtonInsertUndo();
+            this.docobj.OnUndoButton(sender, e);
         }
 
         private void buttonRemoveMsLilyCode_Click(object sender, EventArgs e)

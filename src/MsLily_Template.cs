@@ -83,6 +83,8 @@ namespace MsLily {
         PanelButtons = 32768,
         Testing = 65536,
         ToolTips = 131072,
+        Unset = 262144,
+        Exception = 524288,
         /// <summary>
         /// Default is 0xffff, which sets every flag from SelectionChange (1) through PanelButtons
         /// (32768) but not Testing (65536) or ToolTips (131072).

@@ -4,7 +4,7 @@ using System.Windows;
 using System;
 using System.Drawing;
 
-namespace SeldeDor
+namespace MsLily
 {
     // Tools to deal with Display/GUI stuff
 

@@ -508,10 +508,10 @@ namespace MsLily
 
             string FileDirectory = System.IO.Path.GetDirectoryName(basename);
             System.IO.FileInfo fi;
-            // The Windows file pattern is case-insensitive, so it matches "x.tmp.MsLily",
-            // "x.tmp.MsLily.png" and so on; every such file in the folder is removed, not only
-            // this compile's.
-            string[] tmpMsLilyFiles = System.IO.Directory.GetFiles(FileDirectory, "*.tmp.Mslily*");
+            // The pattern is spelled as the outputs are named, so it matches "x.tmp.MsLily",
+            // "x.tmp.MsLily.png" and so on also where file patterns are case-sensitive; every such
+            // file in the folder is removed, not only this compile's.
+            string[] tmpMsLilyFiles = System.IO.Directory.GetFiles(FileDirectory, "*.tmp.MsLily*");
             foreach(string item in tmpMsLilyFiles)
             {
                 try

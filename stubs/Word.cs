@@ -251,7 +251,13 @@ namespace Microsoft.Office.Interop.Word
 
         internal object Sync => Application.Sync;
         public Application Application { get; }
-        public string Name { get; internal set; }
+        private string name;
+        /// <summary>As in Word, a closed document's members throw.</summary>
+        public string Name
+        {
+            get { if (Closed) throw new global::System.Runtime.InteropServices.COMException("Object has been deleted."); return name; }
+            internal set => name = value;
+        }
         public string FullName => FullNameValue ?? Name;
         public bool Saved { get; set; } = true;
         public float FontSize { get; set; } = 12f;

@@ -80,7 +80,9 @@ namespace MsLily.Tests
             return seen;
         }
 
-        private static string Texts(Control c) => c.Text + " " + string.Join(" ", c.Controls.Cast<Control>().Select(Texts));
+        // Mono's message box draws its text, keeping it in a field of its own.
+        private static string Texts(Control c) => c.Text + " " + string.Join(" ", c.GetType().GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+            .Where(f => f.FieldType == typeof(string)).Select(f => f.GetValue(c))) + " " + string.Join(" ", c.Controls.Cast<Control>().Select(Texts));
 
         /// <summary>Waits, while the UI thread runs, until the condition holds or the time is up.</summary>
         public bool WaitFor(Func<bool> condition, int ms = 5000)

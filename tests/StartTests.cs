@@ -1,5 +1,8 @@
+using System.IO;
 using System.Linq;
+using Microsoft.Win32;
 using Xunit;
+using Word = Microsoft.Office.Interop.Word;
 
 namespace MsLily.Tests
 {
@@ -17,6 +20,58 @@ namespace MsLily.Tests
             Assert.Equal(8, names.Length);
             Assert.Equal("Staff", names[0]);
             Assert.Equal("Melody Line with Changes", names[7]);
+        }
+
+        [Fact]
+        public void Start_FindsLilyPond_AndEachDocumentWindowGetsItsPanel()
+        {
+            Assert.False(host.AddIn.msl_Disabled);
+            Word.Document second = host.Ui(() => host.Session.App.NewDocument());
+            Assert.True(host.Ui(() => host.AddIn.CheckPanelCount()));
+            MsLilyDoc panel = host.Panel(second);
+            Assert.True(host.Ui(() => panel.pane.Visible));
+            Assert.Equal(host.AddIn.msl_LyTemplate_Simple, host.Ui(() => panel.textboxCode.Text));
+            Assert.Equal("22", host.Ui(() => panel.comboboxStaffSize.Text));
+            host.Ui(() => second.Close());
+            Assert.True(host.WaitFor(() => host.AddIn.CheckPanelCount()));
+        }
+
+        [Fact]
+        public void CheckLilyPondPath_RefusesOtherNamesAndMissingFiles_AndInsertIsRefusedWhileDisabled()
+        {
+            string other = Path.Combine(Path.GetTempPath(), "lilypond");
+            Assert.False(host.Ui(() => host.AddIn.CheckLilyPondPath(other)));
+            Assert.Contains("not lilypond.exe", host.AddIn.GetLog());
+
+            bool found = true;
+            var boxes = host.Answering(() => found = host.AddIn.CheckLilyPondPath("/nonexistent/lilypond.exe"));
+            bool disabled = host.AddIn.msl_Disabled;
+            host.AddIn.msl_Disabled = false;
+            Assert.False(found);
+            Assert.Contains(boxes, b => b.Contains("could not find LilyPond"));
+            Assert.True(disabled);
+            host.AddIn.msl_Disabled = true;
+
+            MsLilyDoc panel = host.Panel(host.Session.App.ActiveDocument);
+            bool inserted = true;
+            try { boxes = host.Answering(() => inserted = panel.OnPanelButtonInsert()); }
+            finally { host.AddIn.msl_Disabled = false; }
+            Assert.False(inserted);
+            Assert.Contains(boxes, b => b.Contains("isn't working"));
+        }
+
+        [Fact]
+        public void Zz_Shutdown_SavesSettingsAndRemovesTempFiles()
+        {
+            string leftover = Path.GetTempFileName() + ".MsLily.png";
+            File.WriteAllText(leftover, "");
+            host.Ui(() => host.Session.Stop());
+            Assert.False(File.Exists(leftover));
+            using (RegistryKey key = Registry.CurrentUser.OpenSubKey(@"Software\MsLily\Free"))
+            {
+                Assert.Equal("False", key.GetValue("First Run"));
+                Assert.Equal(HostFixture.LilyPond, key.GetValue("Lilypond - Path"));
+            }
         }
     }
 }

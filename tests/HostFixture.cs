@@ -102,6 +102,9 @@ namespace MsLily.Tests
             return found;
         });
 
+        /// <summary>Raises a control's Click as a user's click does (the host keeps its windows hidden here).</summary>
+        public static void Click(Control c) => typeof(Control).GetMethod("OnClick", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(c, new object[] { EventArgs.Empty });
+
         public void Dispose() { }
     }
 

@@ -503,8 +503,9 @@ namespace Microsoft.Office.Interop.Word
             set
             {
                 List<object> items = (value ?? "").Replace("\r\n", "\r").Replace('\n', '\r').Select(c => (object)c).ToList();
-                Document.Replace(Start, End, items);
-                End = Start + items.Count;
+                int at = Start;
+                Document.Replace(at, End, items);
+                Start = at; End = at + items.Count;
             }
         }
 
@@ -513,8 +514,9 @@ namespace Microsoft.Office.Interop.Word
         public void InsertAfter(string Text)
         {
             List<object> items = Text.Replace("\r\n", "\r").Replace('\n', '\r').Select(c => (object)c).ToList();
-            Document.Replace(End, End, items);
-            End += items.Count;
+            int start = Start, end = End;
+            Document.Replace(end, end, items);
+            Start = start; End = end + items.Count;
         }
 
         public void Collapse(ref object Direction)
@@ -579,17 +581,19 @@ namespace Microsoft.Office.Interop.Word
         {
             Copy();
             lock (Document.Sync) Document.Floating.RemoveAll(sh => sh.AnchorAt >= Start && sh.AnchorAt < Math.Max(End, Start + 1) && Application.Clipboard.OfType<Shape>().Any(c => c.Picture.Same(sh.Picture)));
-            Document.Replace(Start, End, new List<object>());
-            End = Start;
+            int at = Start;
+            Document.Replace(at, End, new List<object>());
+            Start = at; End = at;
         }
 
         public void Paste()
         {
             List<object> content = Application.Clipboard;
             int inline = content.Count(o => !(o is Shape));
-            Document.Replace(Start, End, new List<object>());
-            Document.InsertContent(Start, content);
-            Start = End = Start + inline;
+            int at = Start;
+            Document.Replace(at, End, new List<object>());
+            Document.InsertContent(at, content);
+            Start = at; End = at + inline; Start = End;
         }
     }
 

@@ -1,0 +1,146 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using Xunit;
+using Word = Microsoft.Office.Interop.Word;
+
+namespace MsLily.Tests
+{
+    [Collection("host")]
+    public class DocumentTests
+    {
+        private readonly HostFixture host;
+        public DocumentTests(HostFixture host) { this.host = host; }
+
+        private static string B64(string s) => Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(s));
+
+        private string VersionOneFile()
+        {
+            string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".wsd");
+            File.WriteAllLines(path, new[] { "MsLilyStandInDocument 1", "C 120", "V " + B64("MSLily_DocGUID") + " " + B64("_old") });
+            return path;
+        }
+
+        private Control Find(Control root, string name) => root.Controls.Find(name, true)[0];
+
+        [Fact]
+        public void SavedDocument_GetsGuidAndVersion_AndOpenedAgainItsPictureLoadsItsCode()
+        {
+            Word.Document doc = host.Ui(() => host.Session.App.NewDocument());
+            MsLilyDoc panel = host.Panel(doc);
+            host.Ui(() => panel.textboxCode.Text = "g4 a b");
+            host.Answering(() => HostFixture.Click(Find(panel.panelControls, "buttonInsert")));
+            string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".wsd");
+            host.Ui(() => host.Session.App.Save(doc, path));
+            Assert.Equal("2", host.Ui(() => panel.GetVarValue("MsLily_DataStorageVersion")));
+            Assert.StartsWith("_", host.Ui(() => panel.GetVarValue("MsLily_DocGUID")));
+            host.Ui(() => doc.Close());
+
+            Word.Document opened = host.Ui(() => host.Session.App.Open(path));
+            MsLilyDoc again = host.Panel(opened);
+            host.Ui(() => opened.InlineShapes[1].Select());
+            Assert.True(host.WaitFor(() => again.textboxCode.Text == "g4 a b"));
+        }
+
+        [Fact]
+        public void OpeningVersionOneData_UpgradesWithAlways_AndDisablesWithNever()
+        {
+            host.AddIn.msl_UserDataUpgradePreference = DocDataUpgradePreference.AlwaysUpgrade;
+            Word.Document doc = host.Ui(() => host.Session.App.Open(VersionOneFile()));
+            MsLilyDoc panel = host.Panel(doc);
+            Assert.Equal("_old", host.Ui(() => panel.GetVarValue("MsLily_DocGUID")));
+            Assert.False(host.Ui(() => panel.VarExists("MSLily_DocGUID")));
+            Assert.Equal("2", host.Ui(() => panel.GetVarValue("MsLily_DataStorageVersion")));
+
+            host.AddIn.msl_UserDataUpgradePreference = DocDataUpgradePreference.NeverUpgrade;
+            doc = host.Ui(() => host.Session.App.Open(VersionOneFile()));
+            panel = host.Panel(doc);
+            host.AddIn.msl_UserDataUpgradePreference = DocDataUpgradePreference.Ask;
+            Assert.False(host.Ui(() => panel.panelControls.Visible));
+            Assert.True(host.Ui(() => panel.VarExists("MSLily_DocGUID")));
+        }
+
+        [Fact]
+        public void StorageVersion_IsReadFromTheDocumentsVariables()
+        {
+            Word.Document doc = host.Ui(() => host.Session.App.NewDocument());
+            MsLilyDoc panel = host.Panel(doc);
+            Assert.Equal(0, host.Ui(() => panel.GetDocStorageVersion()));
+            host.Ui(() => doc.Variables.Add("MSLily_DocGUID", "_x"));
+            Assert.Equal(1, host.Ui(() => panel.GetDocStorageVersion()));
+            host.Ui(() => { doc.Variables.Add("MsLily_DataStorageVersion", "3"); panel.DocDataStorageVersion = -1; });
+            Assert.Equal(3, host.Ui(() => panel.GetDocStorageVersion()));
+        }
+
+        [Fact]
+        public void ClosingHidesThePanel_AndThePanelGoesWithTheDocument()
+        {
+            Word.Document doc = host.Ui(() => host.Session.App.NewDocument());
+            MsLilyDoc panel = host.Panel(doc);
+            host.Ui(() => doc.Close());
+            Assert.False(host.Ui(() => panel.pane.Visible));
+            Assert.True(host.WaitFor(() => host.AddIn.CheckPanelCount()));
+            Assert.Null(host.Panel(doc));
+        }
+
+        [Fact]
+        public void SettingsDialog_ShowsValues_ApplyCopiesThem_CancelDiscards()
+        {
+            Word.Document doc = host.Ui(() => host.Session.App.NewDocument());
+            MsLilyDoc panel = host.Panel(doc);
+            host.Ui(() => host.AddIn.ShowSettingsDialog());
+            Form dialog = host.AddIn.winsettings;
+            Assert.Equal(host.AddIn.msl_LyExe, host.Ui(() => Find(dialog, "textboxLyExe").Text));
+            host.Ui(() => ((NumericUpDown)Find(dialog, "numericDefaultStaffSize")).Value = 30);
+            host.Answering(() => HostFixture.Click(Find(dialog, "buttonSettingsCancel")));
+            Assert.Equal(22, host.AddIn.msl_LyDefaultStaffSize);
+
+            host.Ui(() => host.AddIn.ShowSettingsDialog());
+            dialog = host.AddIn.winsettings;
+            host.Ui(() => { ((NumericUpDown)Find(dialog, "numericDefaultStaffSize")).Value = 16; ((ListBox)Find(dialog, "listboxUpgradeData")).SelectedIndex = 2; });
+            var boxes = host.Answering(() => HostFixture.Click(Find(dialog, "buttonSettingsApply")));
+            Assert.Contains(boxes, b => b.Contains("settings are lost"));
+            Assert.Equal(DocDataUpgradePreference.AlwaysUpgrade, host.AddIn.msl_UserDataUpgradePreference);
+            host.Ui(() => panel.panelControls.OnButtonReset(null, null));
+            Assert.Equal("16", host.Ui(() => panel.comboboxStaffSize.Text));
+            host.AddIn.msl_LyDefaultStaffSize = 22;
+            host.AddIn.msl_UserDataUpgradePreference = DocDataUpgradePreference.Ask;
+        }
+
+        [Fact]
+        public void CleanUpDoc_FromTheLogTab_RemovesTheCodeOfADeletedPicture_AndRetagsOldTags()
+        {
+            Word.Document doc = host.Ui(() => host.Session.App.NewDocument());
+            MsLilyDoc panel = host.Panel(doc);
+            host.Ui(() => panel.textboxCode.Text = "c2");
+            host.Answering(() => HostFixture.Click(Find(panel.panelControls, "buttonInsert")));
+            host.Answering(() => HostFixture.Click(Find(panel.panelControls, "buttonInsert")));
+            string gone = host.Ui(() => doc.InlineShapes[1].AlternativeText);
+            host.Ui(() => doc.InlineShapes[1].Delete());
+            string kept = host.Ui(() => doc.InlineShapes[1].AlternativeText);
+
+            host.Ui(() => host.AddIn.ShowSettingsDialog());
+            host.Answering(() => HostFixture.Click(Find(host.AddIn.winsettings, "buttonCleanUpDoc")));
+            host.Ui(() => host.AddIn.HideSettingsDialog());
+            Assert.False(host.Ui(() => panel.VarExists(gone)));
+            string now = host.Ui(() => doc.InlineShapes[1].AlternativeText);
+            Assert.NotEqual(kept, now);
+            Assert.Contains("c2", host.Ui(() => panel.GetVarValue(now)));
+        }
+
+        [Fact]
+        public void LogTab_ShowVarsAndClearLog_WorkOnTheActiveDocument()
+        {
+            Word.Document doc = host.Ui(() => host.Session.App.NewDocument());
+            host.Ui(() => doc.Variables.Add("MsLily_Probe", "probe value"));
+            host.Ui(() => host.AddIn.ShowSettingsDialog());
+            Form dialog = host.AddIn.winsettings;
+            host.Answering(() => HostFixture.Click(Find(dialog, "buttonShowVars")));
+            Assert.Contains("probe value", host.Ui(() => Find(dialog, "textboxLog").Text));
+            host.Answering(() => HostFixture.Click(Find(dialog, "buttonClearLog")));
+            Assert.Equal("", host.Ui(() => Find(dialog, "textboxLog").Text));
+            host.Ui(() => host.AddIn.HideSettingsDialog());
+        }
+    }
+}

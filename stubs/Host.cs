@@ -158,7 +158,7 @@ namespace WordStandIn
         public readonly ContextMenuStrip TextMenu = new ContextMenuStrip();
         private readonly Timer timer = new Timer { Interval = 100 };
         private int renderedChange = -1, modelStart = -1, modelEnd = -1, viewStart = -1, viewLength = -1;
-        private const char PictureMark = '\uFFFC';
+        private const char PictureMark = '\u25A3';
 
         internal DocumentWindow(Session session, Word.Window window)
         {
@@ -174,7 +174,9 @@ namespace WordStandIn
             View.KeyPress += OnKeyPress;
             View.KeyDown += OnKeyDown;
             View.DoubleClick += (o, e) => { Sync(); session.App.RaiseDoubleClick(); };
-            View.MouseUp += (o, e) => { if (e.Button == MouseButtons.Right) { Sync(); if (!session.App.RaiseRightClick()) TextMenu.Show(View, e.Location); } };
+            View.ContextMenu = null;
+            View.ContextMenuStrip = TextMenu;
+            TextMenu.Opening += (o, e) => { Sync(); e.Cancel = session.App.RaiseRightClick(); };
             Activated += (o, e) => session.App.Activate(WordWindow);
             DragEnter += (o, e) => e.Effect = e.Data.GetDataPresent(typeof(Word.InlineShape)) ? DragDropEffects.Move : DragDropEffects.None;
             DragDrop += (o, e) => session.MovePicture((Word.InlineShape)e.Data.GetData(typeof(Word.InlineShape)), WordWindow.Document);

@@ -20,13 +20,17 @@ namespace MsLily.Tests
     {
         public static readonly string LilyPond = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../stubs/lilypond.exe"));
         public Session Session;
+        /// <summary>The message boxes shown while the host started.</summary>
+        public readonly List<string> StartBoxes = new List<string>();
+        /// <summary>The Settings dialog's log, as opened right after the start.</summary>
+        public string StartLog;
         private SynchronizationContext ui;
         private readonly Thread thread;
 
         public HostFixture()
         {
             RegistryKey key = Registry.CurrentUser.CreateSubKey(@"Software\MsLily\Free");
-            key.SetValue("First Run", "False");
+            key.DeleteValue("First Run", false);
             key.SetValue("Lilypond - Path", LilyPond);
             key.Close();
             ManualResetEvent ready = new ManualResetEvent(false);
@@ -34,7 +38,12 @@ namespace MsLily.Tests
             {
                 SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
                 ui = SynchronizationContext.Current;
+                System.Windows.Forms.Timer answer = AnswerTimer(StartBoxes, DialogResult.OK);
                 Session = Session.Start(typeof(MsLilyAddIn).Assembly, false);
+                answer.Dispose();
+                ((MsLilyAddIn)Session.AddIn).ShowSettingsDialog();
+                StartLog = ((MsLilyAddIn)Session.AddIn).winsettings.Controls.Find("textboxLog", true)[0].Text;
+                ((MsLilyAddIn)Session.AddIn).HideSettingsDialog();
                 ready.Set();
                 Application.Run(Session.MainContext);
             });
@@ -64,20 +73,26 @@ namespace MsLily.Tests
             List<string> seen = new List<string>();
             Ui(() =>
             {
-                System.Windows.Forms.Timer t = new System.Windows.Forms.Timer { Interval = 50 };
-                t.Tick += (s, e) =>
-                {
-                    foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList())
-                    {
-                        seen.Add(f.Text + ": " + Texts(f));
-                        f.DialogResult = answer;
-                        f.Close();
-                    }
-                };
-                t.Start();
-                try { a(); } finally { t.Stop(); t.Dispose(); }
+                System.Windows.Forms.Timer t = AnswerTimer(seen, answer);
+                try { a(); } finally { t.Dispose(); }
             });
             return seen;
+        }
+
+        private static System.Windows.Forms.Timer AnswerTimer(List<string> seen, DialogResult answer)
+        {
+            System.Windows.Forms.Timer t = new System.Windows.Forms.Timer { Interval = 50 };
+            t.Tick += (s, e) =>
+            {
+                foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList())
+                {
+                    seen.Add(f.Text + ": " + Texts(f));
+                    f.DialogResult = answer;
+                    f.Close();
+                }
+            };
+            t.Start();
+            return t;
         }
 
         // Mono's message box draws its text, keeping it in a field of its own.
@@ -111,10 +126,10 @@ namespace MsLily.Tests
     [CollectionDefinition("host")]
     public class HostCollection : ICollectionFixture<HostFixture> { }
 
-    /// <summary>Runs the tests of a class in name order, so the shutdown test runs last.</summary>
+    /// <summary>Runs a class's tests in name order. Classes run in source file order, so the shutdown test's file comes last.</summary>
     public class ByName : ITestCaseOrderer
     {
         public IEnumerable<TTestCase> OrderTestCases<TTestCase>(IEnumerable<TTestCase> testCases) where TTestCase : ITestCase
-            => testCases.OrderBy(t => t.TestMethod.TestClass.Class.Name).ThenBy(t => t.TestMethod.Method.Name);
+            => testCases.OrderBy(t => t.TestMethod.Method.Name);
     }
 }

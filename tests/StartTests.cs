@@ -26,8 +26,12 @@ namespace MsLily.Tests
         public void Start_FindsLilyPond_AndEachDocumentWindowGetsItsPanel()
         {
             Assert.False(host.AddIn.msl_Disabled);
+            Assert.Contains(host.StartBoxes, b => b.Contains("Thanks for trying MsLily Free!"));
+            Assert.Contains("Running on Microsoft Word Version 16.0", host.StartLog);
+            Assert.Contains("Ok! Found GNU LilyPond 2", host.StartLog);
             Word.Document second = host.Ui(() => host.Session.App.NewDocument());
             Assert.True(host.Ui(() => host.AddIn.CheckPanelCount()));
+            Assert.Single(host.StartBoxes);
             MsLilyDoc panel = host.Panel(second);
             Assert.True(host.Ui(() => panel.pane.Visible));
             Assert.Equal(host.AddIn.msl_LyTemplate_Simple, host.Ui(() => panel.textboxCode.Text));
@@ -58,20 +62,6 @@ namespace MsLily.Tests
             finally { host.AddIn.msl_Disabled = false; }
             Assert.False(inserted);
             Assert.Contains(boxes, b => b.Contains("isn't working"));
-        }
-
-        [Fact]
-        public void Zz_Shutdown_SavesSettingsAndRemovesTempFiles()
-        {
-            string leftover = Path.GetTempFileName() + ".MsLily.png";
-            File.WriteAllText(leftover, "");
-            host.Ui(() => host.Session.Stop());
-            Assert.False(File.Exists(leftover));
-            using (RegistryKey key = Registry.CurrentUser.OpenSubKey(@"Software\MsLily\Free"))
-            {
-                Assert.Equal("False", key.GetValue("First Run"));
-                Assert.Equal(HostFixture.LilyPond, key.GetValue("Lilypond - Path"));
-            }
         }
     }
 }

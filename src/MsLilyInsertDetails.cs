@@ -94,6 +94,7 @@ namespace MsLily
 
         private void Report(int step, Word.Selection sel)
         {
+            Globals.MsLilyAddIn.Log(LogLevels.InsertionTumbler, "DNDTumbler step " + step + (sel == null ? "" : " at " + sel.Start + " in " + sel.Document.Name));
         }
 
         /// <summary>
@@ -280,6 +281,7 @@ namespace MsLily
 
         private void Report(InsertStepType step, Word.Selection sel)
         {
+            Globals.MsLilyAddIn.Log(LogLevels.InsertionTumbler, "PasteTumbler step " + step + (sel == null ? "" : " at " + sel.Start + " in " + sel.Document.Name));
         }
 
         public PasteTumbler(Microsoft.Office.Interop.Word.Application application)

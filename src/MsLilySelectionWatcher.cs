@@ -117,13 +117,20 @@ namespace MsLily
 
         void Log(object sender,string message)
         {
+            lock (logQueue)
+            {
+                logQueue.Enqueue(DateTime.Now.ToString("HH:mm:ss.fff: ") + message + Environment.NewLine);
+                if (logQueue.Count > 500)
+                    logQueue.Dequeue();
+            }
         }
 
         public string GetLog()
         {
             string retval="";
-            foreach (string s in logQueue)
-                retval += s;
+            lock (logQueue)
+                foreach (string s in logQueue)
+                    retval += s;
             return retval;
         }
 

@@ -138,6 +138,15 @@ namespace MsLily.Tests
             Form dialog = host.AddIn.winsettings;
             host.Answering(() => HostFixture.Click(Find(dialog, "buttonShowVars")));
             Assert.Contains("probe value", host.Ui(() => Find(dialog, "textboxLog").Text));
+            host.AddIn.LogLevel |= LogLevels.Testing;
+            host.Answering(() => HostFixture.Click(Find(dialog, "buttonAnalyzePanels")));
+            host.Answering(() => HostFixture.Click(Find(dialog, "buttonShowTags")));
+            host.Answering(() => HostFixture.Click(Find(dialog, "buttonSelWatchLog")));
+            host.AddIn.LogLevel = LogLevels.Default;
+            string log = host.Ui(() => Find(dialog, "textboxLog").Text);
+            Assert.Contains("Panel attached to: " + doc.Name, log);
+            Assert.Contains("MsLily/total variables: 1/1", log);
+            Assert.Contains("Reporting Selection Change.", log);
             host.Answering(() => HostFixture.Click(Find(dialog, "buttonClearLog")));
             Assert.Equal("", host.Ui(() => Find(dialog, "textboxLog").Text));
             host.Ui(() => host.AddIn.HideSettingsDialog());

@@ -44,7 +44,7 @@ namespace MsLily.Tests
         }
 
         [Fact]
-        public void OpeningVersionOneData_UpgradesWithAlways_AndDisablesWithNever()
+        public void OpeningVersionOneData_UpgradesWithAlwaysOrYes_AndDisablesWithNever()
         {
             host.AddIn.msl_UserDataUpgradePreference = DocDataUpgradePreference.AlwaysUpgrade;
             Word.Document doc = host.Ui(() => host.Session.App.Open(VersionOneFile()));
@@ -52,6 +52,11 @@ namespace MsLily.Tests
             Assert.Equal("_old", host.Ui(() => panel.GetVarValue("MsLily_DocGUID")));
             Assert.False(host.Ui(() => panel.VarExists("MSLily_DocGUID")));
             Assert.Equal("2", host.Ui(() => panel.GetVarValue("MsLily_DataStorageVersion")));
+
+            host.AddIn.msl_UserDataUpgradePreference = DocDataUpgradePreference.Ask;
+            var boxes = host.Answering(() => doc = host.Session.App.Open(VersionOneFile()), DialogResult.Yes);
+            Assert.Contains(boxes, b => b.Contains("Update document data?"));
+            Assert.Equal("_old", host.Ui(() => host.Panel(doc).GetVarValue("MsLily_DocGUID")));
 
             host.AddIn.msl_UserDataUpgradePreference = DocDataUpgradePreference.NeverUpgrade;
             doc = host.Ui(() => host.Session.App.Open(VersionOneFile()));

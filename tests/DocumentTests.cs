@@ -22,15 +22,12 @@ namespace MsLily.Tests
             return path;
         }
 
-        private Control Find(Control root, string name) => root.Controls.Find(name, true)[0];
-
         [Fact]
         public void SavedDocument_GetsGuidAndVersion_AndOpenedAgainItsPictureLoadsItsCode()
         {
-            Word.Document doc = host.Ui(() => host.Session.App.NewDocument());
-            MsLilyDoc panel = host.Panel(doc);
+            var (doc, panel) = host.NewDocument();
             host.Ui(() => panel.textboxCode.Text = "g4 a b");
-            host.Answering(() => HostFixture.Click(Find(panel.panelControls, "buttonInsert")));
+            host.Click(panel.panelControls, "buttonInsert");
             string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".wsd");
             host.Ui(() => host.Session.App.Save(doc, path));
             Assert.Equal("2", host.Ui(() => panel.GetVarValue("MsLily_DataStorageVersion")));
@@ -69,8 +66,7 @@ namespace MsLily.Tests
         [Fact]
         public void StorageVersion_IsReadFromTheDocumentsVariables()
         {
-            Word.Document doc = host.Ui(() => host.Session.App.NewDocument());
-            MsLilyDoc panel = host.Panel(doc);
+            var (doc, panel) = host.NewDocument();
             Assert.Equal(0, host.Ui(() => panel.GetDocStorageVersion()));
             host.Ui(() => doc.Variables.Add("MSLily_DocGUID", "_x"));
             Assert.Equal(1, host.Ui(() => panel.GetDocStorageVersion()));
@@ -81,8 +77,7 @@ namespace MsLily.Tests
         [Fact]
         public void ClosingHidesThePanel_AndThePanelGoesWithTheDocument()
         {
-            Word.Document doc = host.Ui(() => host.Session.App.NewDocument());
-            MsLilyDoc panel = host.Panel(doc);
+            var (doc, panel) = host.NewDocument();
             host.Ui(() => doc.Close());
             Assert.False(host.Ui(() => panel.pane.Visible));
             Assert.True(host.WaitFor(() => host.AddIn.CheckPanelCount()));
@@ -92,19 +87,18 @@ namespace MsLily.Tests
         [Fact]
         public void SettingsDialog_ShowsValues_ApplyCopiesThem_CancelDiscards()
         {
-            Word.Document doc = host.Ui(() => host.Session.App.NewDocument());
-            MsLilyDoc panel = host.Panel(doc);
+            var (doc, panel) = host.NewDocument();
             host.Ui(() => host.AddIn.ShowSettingsDialog());
             Form dialog = host.AddIn.winsettings;
-            Assert.Equal(host.AddIn.msl_LyExe, host.Ui(() => Find(dialog, "textboxLyExe").Text));
-            host.Ui(() => ((NumericUpDown)Find(dialog, "numericDefaultStaffSize")).Value = 30);
-            host.Answering(() => HostFixture.Click(Find(dialog, "buttonSettingsCancel")));
+            Assert.Equal(host.AddIn.msl_LyExe, host.Ui(() => HostFixture.Find(dialog, "textboxLyExe").Text));
+            host.Ui(() => ((NumericUpDown)HostFixture.Find(dialog, "numericDefaultStaffSize")).Value = 30);
+            host.Click(dialog, "buttonSettingsCancel");
             Assert.Equal(22, host.AddIn.msl_LyDefaultStaffSize);
 
             host.Ui(() => host.AddIn.ShowSettingsDialog());
             dialog = host.AddIn.winsettings;
-            host.Ui(() => { ((NumericUpDown)Find(dialog, "numericDefaultStaffSize")).Value = 16; ((ListBox)Find(dialog, "listboxUpgradeData")).SelectedIndex = 2; });
-            var boxes = host.Answering(() => HostFixture.Click(Find(dialog, "buttonSettingsApply")));
+            host.Ui(() => { ((NumericUpDown)HostFixture.Find(dialog, "numericDefaultStaffSize")).Value = 16; ((ListBox)HostFixture.Find(dialog, "listboxUpgradeData")).SelectedIndex = 2; });
+            var boxes = host.Click(dialog, "buttonSettingsApply");
             Assert.Contains(boxes, b => b.Contains("settings are lost"));
             Assert.Equal(DocDataUpgradePreference.AlwaysUpgrade, host.AddIn.msl_UserDataUpgradePreference);
             host.Ui(() => panel.panelControls.OnButtonReset(null, null));
@@ -116,17 +110,16 @@ namespace MsLily.Tests
         [Fact]
         public void CleanUpDoc_FromTheLogTab_RemovesTheCodeOfADeletedPicture_AndRetagsOldTags()
         {
-            Word.Document doc = host.Ui(() => host.Session.App.NewDocument());
-            MsLilyDoc panel = host.Panel(doc);
+            var (doc, panel) = host.NewDocument();
             host.Ui(() => panel.textboxCode.Text = "c2");
-            host.Answering(() => HostFixture.Click(Find(panel.panelControls, "buttonInsert")));
-            host.Answering(() => HostFixture.Click(Find(panel.panelControls, "buttonInsert")));
+            host.Click(panel.panelControls, "buttonInsert");
+            host.Click(panel.panelControls, "buttonInsert");
             string gone = host.Ui(() => doc.InlineShapes[1].AlternativeText);
             host.Ui(() => doc.InlineShapes[1].Delete());
             string kept = host.Ui(() => doc.InlineShapes[1].AlternativeText);
 
             host.Ui(() => host.AddIn.ShowSettingsDialog());
-            host.Answering(() => HostFixture.Click(Find(host.AddIn.winsettings, "buttonCleanUpDoc")));
+            host.Click(host.AddIn.winsettings, "buttonCleanUpDoc");
             host.Ui(() => host.AddIn.HideSettingsDialog());
             Assert.False(host.Ui(() => panel.VarExists(gone)));
             string now = host.Ui(() => doc.InlineShapes[1].AlternativeText);
@@ -141,19 +134,19 @@ namespace MsLily.Tests
             host.Ui(() => doc.Variables.Add("MsLily_Probe", "probe value"));
             host.Ui(() => host.AddIn.ShowSettingsDialog());
             Form dialog = host.AddIn.winsettings;
-            host.Answering(() => HostFixture.Click(Find(dialog, "buttonShowVars")));
-            Assert.Contains("probe value", host.Ui(() => Find(dialog, "textboxLog").Text));
+            host.Click(dialog, "buttonShowVars");
+            Assert.Contains("probe value", host.Ui(() => HostFixture.Find(dialog, "textboxLog").Text));
             host.AddIn.LogLevel |= LogLevels.Testing;
-            host.Answering(() => HostFixture.Click(Find(dialog, "buttonAnalyzePanels")));
-            host.Answering(() => HostFixture.Click(Find(dialog, "buttonShowTags")));
-            host.Answering(() => HostFixture.Click(Find(dialog, "buttonSelWatchLog")));
+            host.Click(dialog, "buttonAnalyzePanels");
+            host.Click(dialog, "buttonShowTags");
+            host.Click(dialog, "buttonSelWatchLog");
             host.AddIn.LogLevel = LogLevels.Default;
-            string log = host.Ui(() => Find(dialog, "textboxLog").Text);
+            string log = host.Ui(() => HostFixture.Find(dialog, "textboxLog").Text);
             Assert.Contains("Panel attached to: " + doc.Name, log);
             Assert.Contains("MsLily/total variables: 1/1", log);
             Assert.Contains("Reporting Selection Change.", log);
-            host.Answering(() => HostFixture.Click(Find(dialog, "buttonClearLog")));
-            Assert.Equal("", host.Ui(() => Find(dialog, "textboxLog").Text));
+            host.Click(dialog, "buttonClearLog");
+            Assert.Equal("", host.Ui(() => HostFixture.Find(dialog, "textboxLog").Text));
             host.Ui(() => host.AddIn.HideSettingsDialog());
         }
     }

@@ -120,6 +120,19 @@ namespace MsLily.Tests
         /// <summary>Raises a control's Click as a user's click does (the host keeps its windows hidden here).</summary>
         public static void Click(Control c) => typeof(Control).GetMethod("OnClick", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(c, new object[] { EventArgs.Empty });
 
+        public static Control Find(Control root, string name) => root.Controls.Find(name, true)[0];
+
+        /// <summary>Clicks the named control, answering the boxes it shows.</summary>
+        public List<string> Click(Control root, string name) => Answering(() => Click(Find(root, name)));
+
+        /// <summary>A new document window, holding the text, and its panel.</summary>
+        public (Microsoft.Office.Interop.Word.Document doc, MsLilyDoc panel) NewDocument(string text = "")
+        {
+            Microsoft.Office.Interop.Word.Document doc = Ui(() => Session.App.NewDocument());
+            Ui(() => doc.Range(0, 0).InsertAfter(text));
+            return (doc, Panel(doc));
+        }
+
         public void Dispose() { }
     }
 

@@ -13,16 +13,12 @@ namespace MsLily.Tests
 
         private (Word.Document doc, MsLilyDoc panel) NewDocument()
         {
-            Word.Document doc = host.Ui(() => host.Session.App.NewDocument());
-            host.Ui(() => doc.Range(0, 0).InsertAfter("Music: "));
+            var (doc, panel) = host.NewDocument("Music: ");
             host.Ui(() => doc.Range(7, 7).Select());
-            return (doc, host.Panel(doc));
+            return (doc, panel);
         }
 
-        private void Click(MsLilyDoc panel, string button)
-        {
-            host.Answering(() => HostFixture.Click(panel.panelControls.Controls.Find(button, true)[0]));
-        }
+        private void Click(MsLilyDoc panel, string button) => host.Click(panel.panelControls, button);
 
         [Fact]
         public void Insert_PutsCroppedTaggedPictureAtTheCursor_WithItsCodeInAVariable()
@@ -79,7 +75,7 @@ namespace MsLily.Tests
         {
             var (doc, panel) = NewDocument();
             host.Ui(() => panel.textboxCode.Text = "c4 \\score {");
-            var boxes = host.Answering(() => HostFixture.Click(panel.panelControls.Controls.Find("buttonInsert", true)[0]));
+            var boxes = host.Click(panel.panelControls, "buttonInsert");
             Assert.Contains(boxes, b => b.Contains("LilyPond did not understand your music code"));
             Assert.Equal(0, host.Ui(() => doc.InlineShapes.Count));
         }

@@ -42,8 +42,7 @@ namespace MsLily.Tests
         [Fact]
         public void EmptySimpleEditor_WarnsBeforeCompiling()
         {
-            Word.Document doc = host.Ui(() => host.Session.App.NewDocument());
-            MsLilyDoc panel = host.Panel(doc);
+            var (doc, panel) = host.NewDocument();
             host.Ui(() => panel.textboxCode.Text = "");
             var boxes = host.Answering(() => panel.OnPanelButtonInsert());
             Assert.Contains(boxes, b => b.Contains("Since the Simple Editor is empty"));

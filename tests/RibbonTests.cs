@@ -12,12 +12,7 @@ namespace MsLily.Tests
         private readonly HostFixture host;
         public RibbonTests(HostFixture host) { this.host = host; }
 
-        private (Word.Document doc, MsLilyDoc panel) NewDocument(string text = "")
-        {
-            Word.Document doc = host.Ui(() => host.Session.App.NewDocument());
-            host.Ui(() => doc.Range(0, 0).InsertAfter(text));
-            return (doc, host.Panel(doc));
-        }
+        private (Word.Document doc, MsLilyDoc panel) NewDocument(string text = "") => host.NewDocument(text);
 
         private void Callback(string method, string id) => host.Answering(() => host.Session.Callback(method, id));
 

@@ -17,10 +17,9 @@ namespace MsLily.Tests
         [Fact]
         public void Insert_WrapsSimpleCode_AndFollowsThePageAndFontSize()
         {
-            Word.Document doc = host.Ui(() => host.Session.App.NewDocument());
-            MsLilyDoc p = host.Panel(doc);
+            var (doc, p) = host.NewDocument();
             host.Ui(() => { doc.FontSize = 10f; p.textboxCode.Text = "c d e f"; p.followfontsize = true; });
-            host.Answering(() => HostFixture.Click(p.panelControls.Controls.Find("buttonInsert", true)[0]));
+            host.Click(p.panelControls, "buttonInsert");
             string code = host.Ui(() => p.GetVarValue(doc.InlineShapes[1].AlternativeText));
             string wrapper = host.AddIn.msl_LyTag_SimpleCodeWrapper;
             Assert.Contains(wrapper + "c d e f" + wrapper, code);
@@ -62,10 +61,9 @@ namespace MsLily.Tests
         [Fact]
         public void DoubleClickOnAPicture_TogglesThePanel()
         {
-            Word.Document doc = host.Ui(() => host.Session.App.NewDocument());
-            MsLilyDoc p = host.Panel(doc);
+            var (doc, p) = host.NewDocument();
             host.Ui(() => p.textboxCode.Text = "c1");
-            host.Answering(() => HostFixture.Click(p.panelControls.Controls.Find("buttonInsert", true)[0]));
+            host.Click(p.panelControls, "buttonInsert");
             host.Ui(() => doc.InlineShapes[1].Select());
             host.Ui(() => host.Session.App.RaiseDoubleClick());
             Assert.False(host.Ui(() => p.pane.Visible));

@@ -10,8 +10,7 @@ namespace Microsoft.VisualStudio.Tools.Applications.Runtime
     [AttributeUsage(AttributeTargets.Class)]
     public sealed class StartupObjectAttribute : Attribute
     {
-        public StartupObjectAttribute(int order) { Order = order; }
-        public int Order { get; }
+        public StartupObjectAttribute(int order) { }
     }
 }
 
@@ -79,13 +78,11 @@ namespace Microsoft.Office.Tools
         private bool visible;
         internal CustomTaskPane(UserControl control, string title, object window)
         {
-            Control = control; Title = title; Window = window;
+            Control = control; Window = window;
         }
         public UserControl Control { get; }
-        public string Title { get; }
         public object Window { get; internal set; }
         public int Height => Control.Height;
-        public int Width { get => Control.Width; set => Control.Width = value; }
         public bool Visible
         {
             get => visible;

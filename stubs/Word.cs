@@ -203,7 +203,6 @@ namespace Microsoft.Office.Interop.Word
     {
         // A4 with 2.5 cm margins, in points.
         public float PageWidth => 595.3f;
-        public float PageHeight => 841.9f;
         public float LeftMargin => 70.85f;
         public float RightMargin => 70.85f;
     }
@@ -626,7 +625,6 @@ namespace Microsoft.Office.Interop.Word
         private readonly Document doc;
         internal Variables(Document doc) { this.doc = doc; }
         public int Count { get { lock (doc.Sync) return doc.Vars.Count; } }
-        public Variable this[object index] { get { lock (doc.Sync) return index is string n ? doc.Vars.First(v => v.Name == n) : doc.Vars[Convert.ToInt32(index) - 1]; } }
         public IEnumerator GetEnumerator() { lock (doc.Sync) return doc.Vars.ToList().GetEnumerator(); }
 
         public Variable Add(string Name, object Value = null)
@@ -658,7 +656,6 @@ namespace Microsoft.Office.Interop.Word
     {
         private readonly Document doc;
         internal Bookmarks(Document doc) { this.doc = doc; }
-        public int Count { get { lock (doc.Sync) return doc.Marks.Count; } }
         public Bookmark Add(string Name, object Range = null)
         {
             Range r = Range as Range ?? doc.Range();
@@ -834,7 +831,6 @@ namespace Microsoft.Office.Interop.Word
         private readonly List<Shape> shapes;
         internal ShapeRange(List<Shape> shapes) { this.shapes = shapes; }
         public int Count => shapes.Count;
-        public Shape this[object index] => shapes[Convert.ToInt32(index) - 1];
         public IEnumerator GetEnumerator() => shapes.GetEnumerator();
     }
 }

@@ -447,10 +447,9 @@ namespace MsLily
                 {
                     Log(LogLevels.CompileLyCode, "CompileLyCode(): parsing lilypond output - find [Parsing...]");
                     string errHead = "Parsing..." + Environment.NewLine;
-                    // If the header is missing, IndexOf gives -1 and the start becomes header
-                    // length - 1, not 0; the slice below then starts near the beginning of the
-                    // text.
-                    int errContentPos = lyerr.IndexOf(errHead) + errHead.Length;
+                    // Without the header (as with -s) the report starts at the beginning of the text.
+                    int errContentPos = lyerr.IndexOf(errHead);
+                    errContentPos = errContentPos < 0 ? 0 : errContentPos + errHead.Length;
                     int errContentEnd = lyerr.IndexOf("Interpreting");
                     if (errContentEnd < 0) {
                         Log(LogLevels.CompileLyCode, "CompileLyCode(): parsing lilypond output - find [fatal error]");

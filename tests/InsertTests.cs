@@ -77,6 +77,9 @@ namespace MsLily.Tests
             host.Ui(() => panel.textboxCode.Text = "c4 \\score {");
             var boxes = host.Click(panel.panelControls, "buttonInsert");
             Assert.Contains(boxes, b => b.Contains("LilyPond did not understand your music code"));
+            // The report begins with LilyPond's own first line: the temp file's full path, then where and what.
+            Assert.Contains(boxes, b => System.Text.RegularExpressions.Regex.IsMatch(b,
+                "LilyPond says: \\s+" + System.Text.RegularExpressions.Regex.Escape(System.IO.Path.GetTempPath()) + "[^:\\s]+\\.tmp:\\d+:\\d+: error:"));
             Assert.Equal(0, host.Ui(() => doc.InlineShapes.Count));
         }
     }

@@ -123,7 +123,6 @@ namespace WordStandIn
         /// <summary>Moves a picture to another document, dropped at its selection, as Word's drag and drop does.</summary>
         public void MovePicture(Word.InlineShape picture, Word.Document target)
         {
-            Word.Document source = picture.Range.Document;
             picture.Range.Copy();
             picture.Delete();
             target.Activate();
@@ -345,7 +344,7 @@ namespace WordStandIn
             Word.Document doc = WordWindow.Document;
             renderedChange = doc.ChangeCount;
             string text = doc.Text;
-            View.Text = string.Concat(doc.Range().Text.Select((c, i) => c == '\r' ? "\r\n" : doc.Range(i, i + 1).InlineShapes.Count > 0 ? PictureMark.ToString() : c.ToString()));
+            View.Text = string.Concat(text.Select((c, i) => c == '\r' ? "\r\n" : doc.Range(i, i + 1).InlineShapes.Count > 0 ? PictureMark.ToString() : c.ToString()));
             foreach (Control c in Pictures.Controls.Cast<Control>().ToList()) { Pictures.Controls.Remove(c); c.Dispose(); }
             foreach (Word.InlineShape ish in doc.InlineShapes) Pictures.Controls.Add(PictureOf(ish, ish.PngBytes, ish.AlternativeText));
             foreach (Word.Shape sh in doc.Shapes) Pictures.Controls.Add(PictureOf(sh, sh.PngBytes, "floating: " + sh.AlternativeText));

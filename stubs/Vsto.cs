@@ -26,7 +26,7 @@ namespace Microsoft.Office.Tools
         bool NeedsFill(object host, string member);
     }
 
-    /// <summary>The add-in base class: the host runs its lifecycle through Start and Stop.</summary>
+    /// <summary>The add-in base class: the host runs its lifecycle through Load and Unload.</summary>
     public abstract class AddInBase : IDisposable
     {
         private readonly Microsoft.Office.Tools.Word.ApplicationFactory factory;

@@ -169,13 +169,7 @@ namespace Microsoft.Office.Interop.Word
     {
         private readonly Application app;
         internal CommandBars(Application app) { this.app = app; }
-        public void ExecuteMso(string idMso)
-        {
-            if (app.CommandRunner != null) { app.CommandRunner(idMso); return; }
-            if (idMso == "Copy") app.Selection.Copy();
-            else if (idMso == "Cut") app.Selection.Cut();
-            else if (idMso == "Paste") app.Selection.Paste();
-        }
+        public void ExecuteMso(string idMso) { app.CommandRunner?.Invoke(idMso); }
     }
 
     /// <summary>Undo of the last custom record: a snapshot of the active document taken at its start.</summary>
@@ -501,7 +495,7 @@ namespace Microsoft.Office.Interop.Word
             get { lock (Document.Sync) return Document.TextOf(Start, End); }
             set
             {
-                List<object> items = (value ?? "").Replace("\r\n", "\r").Replace('\n', '\r').Select(c => (object)c).ToList();
+                List<object> items = Chars(value ?? "");
                 int at = Start;
                 Document.Replace(at, End, items);
                 Start = at; End = at + items.Count;
@@ -510,9 +504,12 @@ namespace Microsoft.Office.Interop.Word
 
         public virtual void Select() { Document.ActiveWindow.Selection.SetRange(Start, End); }
 
+        /// <summary>Text as nodes: a line break is a paragraph mark, as in Word.</summary>
+        private static List<object> Chars(string text) => text.Replace("\r\n", "\r").Replace('\n', '\r').Select(c => (object)c).ToList();
+
         public void InsertAfter(string Text)
         {
-            List<object> items = Text.Replace("\r\n", "\r").Replace('\n', '\r').Select(c => (object)c).ToList();
+            List<object> items = Chars(Text);
             int start = Start, end = End;
             Document.Replace(end, end, items);
             Start = start; End = end + items.Count;
@@ -592,7 +589,7 @@ namespace Microsoft.Office.Interop.Word
             int at = Start;
             Document.Replace(at, End, new List<object>());
             Document.InsertContent(at, content);
-            Start = at; End = at + inline; Start = End;
+            End = at + inline; Start = End;
         }
     }
 

@@ -12,12 +12,20 @@ namespace MsLily.Tests
         private readonly HostFixture host;
         public RibbonTests(HostFixture host) { this.host = host; }
 
-        private (Word.Document doc, MsLilyDoc panel) NewDocument(string text = "") => host.NewDocument(text);
-
         private void Callback(string method, string id) => host.Answering(() => host.Session.Callback(method, id));
 
         private string CodeOf(MsLilyDoc panel, Word.Document doc, int picture = 1)
             => host.Ui(() => panel.GetVarValue(doc.InlineShapes[picture].AlternativeText));
+
+        /// <summary>A new document holding the template's picture, copied; returns the document and the picture's tag.</summary>
+        private (Word.Document doc, string tag) CopiedTemplate(string menuItem)
+        {
+            Word.Document doc = host.NewDocument().doc;
+            Callback("OnMenuItem", menuItem);
+            host.Ui(() => doc.InlineShapes[1].Select());
+            host.Answering(() => host.Session.RunCommand("Copy"));
+            return (doc, host.Ui(() => doc.InlineShapes[1].AlternativeText));
+        }
 
         [Fact]
         public void EveryCallbackInTheRibbonXml_IsOnMsLilyRibbonWithOfficesSignature()
@@ -39,7 +47,7 @@ namespace MsLily.Tests
         [Fact]
         public void EditorButtonTogglesThePanel_SettingsButtonOpensTheDialog()
         {
-            var (doc, panel) = NewDocument();
+            var (doc, panel) = host.NewDocument();
             Callback("OnRibbonButton_Editor", "buttonEditor");
             Assert.False(host.Ui(() => panel.pane.Visible));
             Callback("OnRibbonButton_Editor", "buttonEditor");
@@ -52,7 +60,7 @@ namespace MsLily.Tests
         [Fact]
         public void TemplatesMenu_InsertsTheChosenTemplate_AndRefreshKeepsTheList()
         {
-            var (doc, panel) = NewDocument();
+            var (doc, panel) = host.NewDocument();
             Callback("OnMenuItem", "menubutton1");
             Assert.Contains("\\clef treble", CodeOf(panel, doc));
             Callback("OnMenuItem", "menurefresh");
@@ -63,7 +71,7 @@ namespace MsLily.Tests
         [Fact]
         public void SendToMsLily_ReplacesSelectedTextByItsPicture_OrInsertsANamedTemplate()
         {
-            var (doc, panel) = NewDocument("Tune: c d e f");
+            var (doc, panel) = host.NewDocument("Tune: c d e f");
             host.Ui(() => doc.Range(6, 13).Select());
             Callback("OnContextMenuSelectText", "buttonSendToMsLily");
             Assert.Equal("Tune: /", host.Ui(() => doc.Text));
@@ -78,13 +86,8 @@ namespace MsLily.Tests
         [Fact]
         public void CopyPasteIntoAnotherDocument_KeepsTheCode_AndCutPasteWithinOne()
         {
-            var (a, pa) = NewDocument();
-            Callback("OnMenuItem", "menubutton3");
-            host.Ui(() => a.InlineShapes[1].Select());
-            host.Answering(() => host.Session.RunCommand("Copy"));
-            string tag = host.Ui(() => a.InlineShapes[1].AlternativeText);
-
-            var (b, pb) = NewDocument();
+            var (a, tag) = CopiedTemplate("menubutton3");
+            var (b, pb) = host.NewDocument();
             host.Answering(() => host.Session.RunCommand("Paste"));
             Assert.True(host.WaitFor(() => pb.VarExists(tag)));
             host.Ui(() => b.InlineShapes[1].Select());
@@ -100,12 +103,8 @@ namespace MsLily.Tests
         [Fact]
         public void CopiedPictureDraggedToAnotherDocument_KeepsItsCode()
         {
-            var (a, pa) = NewDocument();
-            Callback("OnMenuItem", "menubutton0");
-            host.Ui(() => a.InlineShapes[1].Select());
-            host.Answering(() => host.Session.RunCommand("Copy"));
-            string tag = host.Ui(() => a.InlineShapes[1].AlternativeText);
-            var (b, pb) = NewDocument();
+            var (a, tag) = CopiedTemplate("menubutton0");
+            var (b, pb) = host.NewDocument();
             host.Ui(() => host.Session.MovePicture(a.InlineShapes[1], b));
             Assert.True(host.WaitFor(() => pb.VarExists(tag)));
             Assert.Equal(0, host.Ui(() => a.InlineShapes.Count));

@@ -220,8 +220,7 @@ namespace MsLily
             }
 
             // Update the doc props that rely on re-reading the doc's properties:
-            AltTextNaming = MSL.AltTextNaming;
-            DocUsesAltTextNaming();
+            AltTextNaming = DocUsesAltTextNaming();
 
             // Resetting to -1 makes GetDocStorageVersion read the version from the newly attached
             // document.
@@ -306,11 +305,12 @@ namespace MsLily
             MSL.Log(LogLevels.MsLilyDoc, "ConvertToShapeNameTagging(InlineShape) begins.");
 
             string newname = "";
+            bool bufferscreenupdating = false;
             try
             {
                 // Screen updating is turned off only if it was on, and turned back on only in that
-                // case. An exception skips the restore.
-                bool bufferscreenupdating = app.ScreenUpdating;
+                // case, even after an exception.
+                bufferscreenupdating = app.ScreenUpdating;
                 if (bufferscreenupdating)
                 {
                     app.ScreenUpdating = false;
@@ -321,15 +321,17 @@ namespace MsLily
                 Microsoft.Office.Interop.Word.Shape tempsh = ish.ConvertToShape();
                 newname = ConvertToShapeNameTagging(tempsh);
                 tempsh.ConvertToInlineShape();
-
-                if (bufferscreenupdating)
-                {
-                    app.ScreenUpdating = true;
-                }
             }
             catch (Exception e)
             {
                 MSL.LogError("MsLilyDoc::ConvertToShapeNameTagging(InlineShape)", "Caught an exception: " + e.Message);
+            }
+            finally
+            {
+                if (bufferscreenupdating)
+                {
+                    app.ScreenUpdating = true;
+                }
             }
 
             MSL.Log(LogLevels.MsLilyDoc, "ConvertToShapeNameTagging(InlineShape) end.");
@@ -374,9 +376,6 @@ namespace MsLily
                 {
                     buttonReplace.Enabled = true;
                     buttonAdvReplace.Enabled = true;
-                    // This also snapshots the current editor text as the revert point. It has to
-                    // run before the editors are overwritten below.
-                    EnableRevertAndReplace();
 
                     string wrapper = MSL.msl_LyTag_SimpleCodeWrapper;
                     if (code.Contains(wrapper))
@@ -404,6 +403,9 @@ namespace MsLily
                     // advanced code.
                     GetStaffSizeFromCode();
                     GetRaggedRightFromCode();
+                    // This also snapshots the loaded code as the revert point, so it runs after
+                    // the editors are filled.
+                    EnableRevertAndReplace();
                 }
             }
             catch (Exception e)
@@ -429,165 +431,173 @@ namespace MsLily
             string prevlabelstatus = labelEditing.Text;
             labelEditing.Text = "Cleaning up MsLily content (just a moment ...)";
 
-            List<string> varnames = new List<string>();
-
-            // The selection is saved so it can be restored at the end. GetRangeXML, called through
-            // GetImgTags, selects the range it reads.
-            Microsoft.Office.Interop.Word.Range origrange = app.Selection.Range;
-
-            Microsoft.Office.Interop.Word.Variables docvars = doc.Variables;
-            if (docvars.Count > 0)
+            // The flag and the label are reset even if a call below throws, so later cleanups still run.
+            try
             {
-                List<string> imagenames = new List<string>();
+                List<string> varnames = new List<string>();
 
-                // Gather the image tags in the doc, then delete image variables whose image is gone
-                // and record the names of the remaining variables.
+                // The selection is saved so it can be restored at the end. GetRangeXML, called through
+                // GetImgTags, selects the range it reads.
+                Microsoft.Office.Interop.Word.Range origrange = app.Selection.Range;
 
-                if (!AltTextNaming)
+                Microsoft.Office.Interop.Word.Variables docvars = doc.Variables;
+                if (docvars.Count > 0)
                 {
-                    GetImgTags(doc.Range(), ref imagenames);
-                }
-                else
-                {
-                    foreach (Microsoft.Office.Interop.Word.InlineShape ish in doc.InlineShapes)
-                    {
-                        imagenames.Add(ish.AlternativeText);
-                    }
+                    List<string> imagenames = new List<string>();
 
-                    foreach (Microsoft.Office.Interop.Word.Shape psh in doc.Shapes)
-                    {
-                        imagenames.Add(psh.AlternativeText);
-                    }
-                }
+                    // Gather the image tags in the doc, then delete image variables whose image is gone
+                    // and record the names of the remaining variables.
 
-                string varname;
-                foreach (Variable var in docvars)
-                {
-                    varname = var.Name;
-                    // Only image variables whose image is gone are deleted. Other variables, such
-                    // as the GUID and index variables, are kept and recorded in varnames.
-                    if (IsMsLilyImage(varname) && !imagenames.Contains(varname))
+                    if (!AltTextNaming)
                     {
-                        var.Delete();
+                        GetImgTags(doc.Range(), ref imagenames);
                     }
                     else
                     {
-                        varnames.Add(varname);
-                    }
-                }
-            }
-
-            // Now, do targeted cleanup on images that don't have a variable ...
-
-            if (AltTextNaming)
-            {
-                // DocGUID must be current before the EndsWith checks below decide whether a tag
-                // belongs to this document.
-                Read_DocGUID();
-            }
-
-            // Sometimes you get images that have correct image names, but lack vars
-            string hello_lilypond = MSL.msl_LyTemplate_SimpleSnippetWrapper;
-            // The placeholder code is the simple snippet wrapper with a commented note in place of
-            // the simple code. It is wrapped so LoadImageIntoPanel splits it like any other image.
-            hello_lilypond = hello_lilypond.Replace(MSL.msl_LyTag_SimpleCodePlaceholder, MSL.msl_LyTag_SimpleCodeWrapper + NL + "% The code for this image is gone!" + NL + "% This is a major error - MsLily is very sorry =(" + NL + "% This code has been left as a placeholder." + NL + MSL.msl_LyTag_SimpleCodeWrapper);
-
-            if (AltTextNaming)
-            {
-                if (doc.InlineShapes.Count > 0)
-                {
-                    foreach (Microsoft.Office.Interop.Word.InlineShape isho in doc.InlineShapes)
-                    {
-                        string altname = "";
-                        altname = isho.AlternativeText;
-
-                        if (IsMsLilyImage(altname))
+                        foreach (Microsoft.Office.Interop.Word.InlineShape ish in doc.InlineShapes)
                         {
-                            string newname = "";
+                            imagenames.Add(ish.AlternativeText);
+                        }
 
-                            if (varnames.Contains(altname))
-                            {
-                                // A tag is kept only if it has the head, ends with this document's
-                                // GUID, and carries a parsable index. Otherwise it gets a new tag,
-                                // and its code is moved under that tag.
-                                if (altname.StartsWith(MSL.msl_VarAltTextHead) &&
-                                    altname.EndsWith(DocGUID) &&
-                                    GetIndexFromString(altname) > -1)
-                                {
-                                    continue;
-                                }
-                                else
-                                {
-                                    newname = GetNewImageTag();
+                        foreach (Microsoft.Office.Interop.Word.Shape psh in doc.Shapes)
+                        {
+                            imagenames.Add(psh.AlternativeText);
+                        }
+                    }
 
-                                    string bufcode = "";
-                                    GetVarValue(altname, ref bufcode);
-                                    PushVar(newname, bufcode);
-                                    RemoveVariable(altname);
-                                }
-                            }
-                            else
-                            {
-                                // An image with a tag but no variable gets placeholder code, so
-                                // opening it in the editor still has something to show.
-                                newname = GetNewImageTag();
-                                PushVar(newname, hello_lilypond);
-                            }
-
-                            isho.AlternativeText = newname;
+                    string varname;
+                    // A copy of the list is walked, since deleting from the live collection would skip
+                    // the entry after each deleted one.
+                    foreach (Variable var in docvars.Cast<Variable>().ToList())
+                    {
+                        varname = var.Name;
+                        // Only image variables whose image is gone are deleted. Other variables, such
+                        // as the GUID and index variables, are kept and recorded in varnames.
+                        if (IsMsLilyImage(varname) && !imagenames.Contains(varname))
+                        {
+                            var.Delete();
+                        }
+                        else
+                        {
+                            varnames.Add(varname);
                         }
                     }
                 }
 
-                if (doc.Shapes.Count > 0)
+                // Now, do targeted cleanup on images that don't have a variable ...
+
+                if (AltTextNaming)
                 {
-                    foreach (Microsoft.Office.Interop.Word.Shape psho in doc.Shapes)
+                    // DocGUID must be current before the EndsWith checks below decide whether a tag
+                    // belongs to this document.
+                    Read_DocGUID();
+                }
+
+                // Sometimes you get images that have correct image names, but lack vars
+                string hello_lilypond = MSL.msl_LyTemplate_SimpleSnippetWrapper;
+                // The placeholder code is the simple snippet wrapper with a commented note in place of
+                // the simple code. It is wrapped so LoadImageIntoPanel splits it like any other image.
+                hello_lilypond = hello_lilypond.Replace(MSL.msl_LyTag_SimpleCodePlaceholder, MSL.msl_LyTag_SimpleCodeWrapper + NL + "% The code for this image is gone!" + NL + "% This is a major error - MsLily is very sorry =(" + NL + "% This code has been left as a placeholder." + NL + MSL.msl_LyTag_SimpleCodeWrapper);
+
+                if (AltTextNaming)
+                {
+                    if (doc.InlineShapes.Count > 0)
                     {
-                        string altname = "";
-                        altname = psho.AlternativeText;
-
-                        if (IsMsLilyImage(altname))
+                        foreach (Microsoft.Office.Interop.Word.InlineShape isho in doc.InlineShapes)
                         {
-                            string newname = "";
+                            string altname = "";
+                            altname = isho.AlternativeText;
 
-                            if (varnames.Contains(altname))
+                            if (IsMsLilyImage(altname))
                             {
-                                if (altname.StartsWith(MSL.msl_VarAltTextHead) &&
-                                    altname.EndsWith(DocGUID) &&
-                                    GetIndexFromString(altname) > -1)
+                                string newname = "";
+
+                                if (varnames.Contains(altname))
                                 {
-                                    continue;
+                                    // A tag is kept only if it has the head, ends with this document's
+                                    // GUID, and carries a parsable index. Otherwise it gets a new tag,
+                                    // and its code is moved under that tag.
+                                    if (altname.StartsWith(MSL.msl_VarAltTextHead) &&
+                                        altname.EndsWith(DocGUID) &&
+                                        GetIndexFromString(altname) > -1)
+                                    {
+                                        continue;
+                                    }
+                                    else
+                                    {
+                                        newname = GetNewImageTag();
+
+                                        string bufcode = "";
+                                        GetVarValue(altname, ref bufcode);
+                                        PushVar(newname, bufcode);
+                                        RemoveVariable(altname);
+                                    }
                                 }
                                 else
                                 {
-                                    // Name doesn't match scheme or doesn't match this doc - needs reindexing
+                                    // An image with a tag but no variable gets placeholder code, so
+                                    // opening it in the editor still has something to show.
                                     newname = GetNewImageTag();
-
-                                    // Transition the variable to new guid
-                                    string bufcode = "";
-                                    GetVarValue(altname, ref bufcode);
-                                    PushVar(newname, bufcode);
-                                    RemoveVariable(altname);
+                                    PushVar(newname, hello_lilypond);
                                 }
-                            }
-                            else
-                            {
-                                // No var, needs one
-                                newname = GetNewImageTag();
-                                PushVar(newname, hello_lilypond);
-                            }
 
-                            psho.AlternativeText = newname;
+                                isho.AlternativeText = newname;
+                            }
+                        }
+                    }
+
+                    if (doc.Shapes.Count > 0)
+                    {
+                        foreach (Microsoft.Office.Interop.Word.Shape psho in doc.Shapes)
+                        {
+                            string altname = "";
+                            altname = psho.AlternativeText;
+
+                            if (IsMsLilyImage(altname))
+                            {
+                                string newname = "";
+
+                                if (varnames.Contains(altname))
+                                {
+                                    if (altname.StartsWith(MSL.msl_VarAltTextHead) &&
+                                        altname.EndsWith(DocGUID) &&
+                                        GetIndexFromString(altname) > -1)
+                                    {
+                                        continue;
+                                    }
+                                    else
+                                    {
+                                        // Name doesn't match scheme or doesn't match this doc - needs reindexing
+                                        newname = GetNewImageTag();
+
+                                        // Transition the variable to new guid
+                                        string bufcode = "";
+                                        GetVarValue(altname, ref bufcode);
+                                        PushVar(newname, bufcode);
+                                        RemoveVariable(altname);
+                                    }
+                                }
+                                else
+                                {
+                                    // No var, needs one
+                                    newname = GetNewImageTag();
+                                    PushVar(newname, hello_lilypond);
+                                }
+
+                                psho.AlternativeText = newname;
+                            }
                         }
                     }
                 }
+
+                // The original selection is restored after the cleanup.
+                origrange.Select();
             }
-
-            // The original selection is restored after the cleanup.
-            origrange.Select();
-
-            labelEditing.Text = prevlabelstatus;
-            cleaningflag = false;
+            finally
+            {
+                labelEditing.Text = prevlabelstatus;
+                cleaningflag = false;
+            }
             MSL.Log(LogLevels.MsLilyDoc, "CleanUpDoc() ends");
         }
 
@@ -1589,11 +1599,10 @@ namespace MsLily
                     {
                         if (x < left) { left = x; }
                         if (y < top) { top = y; }
-                        // Unlike the fast paths, right and bottom here are inclusive, the last
-                        // content pixel. The rectangle built from them is therefore one pixel
-                        // narrower and one pixel shorter than the content.
-                        if (x > right) { right = x; }
-                        if (y > bottom) { bottom = y; }
+                        // As in the fast paths, right and bottom are exclusive, one past the last
+                        // content pixel.
+                        if (x >= right) { right = x + 1; }
+                        if (y >= bottom) { bottom = y + 1; }
                     }
                 }
             }
@@ -1649,12 +1658,15 @@ namespace MsLily
             {
                 MSL.Log(LogLevels.MsLilyDoc, "AutoCrop() ends early - cropping would make zero-size image (original was blank). Not doing that.");
                 // This early return skips the Save, so the caller keeps using the uncropped file.
+                originalimage.Dispose();
                 return -1;
             }
 
             // The cropped copy is written beside the original with "_cropped" appended. PushImg
             // switches to that name only when this method returns 0.
             croppedimage.Save(filename + "_cropped");
+            croppedimage.Dispose();
+            originalimage.Dispose();
 
             MSL.Log(LogLevels.MsLilyDoc, "AutoCrop() ends.");
             return 0;
@@ -3179,7 +3191,7 @@ namespace MsLily
                 else
                 {
                     // No staff size yet - insert the default one before the first \score
-                    string staffsizeline = NL + "#(set-global-staff-size" + MSL.msl_LyDefaultStaffSize + ")" + NL + NL + "\\score";
+                    string staffsizeline = NL + "#(set-global-staff-size " + MSL.msl_LyDefaultStaffSize + ")" + NL + NL + "\\score";
                     Regex score = new Regex("\\s*\\\\score");
                     // The count of 1 makes only the first \score, with its leading whitespace, get
                     // the staff-size line placed in front of it.
@@ -3208,7 +3220,7 @@ namespace MsLily
                     return code.Replace(m.Value, "set-global-staff-size " + fontsize);
                 }
 
-                string staffsizeline = NL + "#(set-global-staff-size" + MSL.msl_LyDefaultStaffSize + ")" + NL + NL + "\\score";
+                string staffsizeline = NL + "#(set-global-staff-size " + MSL.msl_LyDefaultStaffSize + ")" + NL + NL + "\\score";
                 Regex score = new Regex("\\s*\\\\score");
                 return score.Replace(code, staffsizeline, 1);
             }

@@ -590,7 +590,7 @@ namespace MsLily
             // Suppresses the add-in's selection-change handling while the document is changed.
             // Together with the disabled tab group and frozen screen updating, this keeps the pane
             // from reacting to intermediate selections. The steps below undo these settings in
-            // reverse order.
+            // reverse order, even if the insert throws.
             MSL.DisableHandlerSelectionChange = true;
             MSL.Application.System.Cursor = Microsoft.Office.Interop.Word.WdCursorType.wdCursorWait;
             this.tabGroupEditors.Enabled = false;
@@ -601,14 +601,19 @@ namespace MsLily
             UndoRecord undoRecord = this.docobj.Doc.Application.UndoRecord;
             undoRecord.StartCustomRecord("");
 
-            this.docobj.OnPanelButtonInsert();
+            try
+            {
+                this.docobj.OnPanelButtonInsert();
+            }
+            finally
+            {
+                undoRecord.EndCustomRecord();
 
-            undoRecord.EndCustomRecord();
-
-            MSL.Application.ScreenUpdating = true;
-            MSL.Application.System.Cursor = Microsoft.Office.Interop.Word.WdCursorType.wdCursorNormal;
-            this.tabGroupEditors.Enabled = true;
-            MSL.DisableHandlerSelectionChange = false;
+                MSL.Application.ScreenUpdating = true;
+                MSL.Application.System.Cursor = Microsoft.Office.Interop.Word.WdCursorType.wdCursorNormal;
+                this.tabGroupEditors.Enabled = true;
+                MSL.DisableHandlerSelectionChange = false;
+            }
 
             MSL.Log(LogLevels.PanelButtons, "MsLilyPanel::OnButtonInsert() ends");
         }
@@ -731,14 +736,19 @@ namespace MsLily
             UndoRecord undoRecord = this.docobj.Doc.Application.UndoRecord;
             undoRecord.StartCustomRecord("");
 
-            this.docobj.OnPanelButtonReplace();
+            try
+            {
+                this.docobj.OnPanelButtonReplace();
+            }
+            finally
+            {
+                undoRecord.EndCustomRecord();
 
-            undoRecord.EndCustomRecord();
-
-            MSL.Application.ScreenUpdating = true;
-            MSL.Application.System.Cursor = Microsoft.Office.Interop.Word.WdCursorType.wdCursorNormal;
-            this.tabGroupEditors.Enabled = true;
-            MSL.DisableHandlerSelectionChange = false;
+                MSL.Application.ScreenUpdating = true;
+                MSL.Application.System.Cursor = Microsoft.Office.Interop.Word.WdCursorType.wdCursorNormal;
+                this.tabGroupEditors.Enabled = true;
+                MSL.DisableHandlerSelectionChange = false;
+            }
 
             MSL.Log(LogLevels.PanelButtons, "MsLilyPanel::OnButtonReplace() ends");
         }
@@ -777,7 +787,7 @@ namespace MsLily
             }
             // replace
             else
-                    if (e.Control && e.KeyCode == Keys.R && buttonAdvReset.Enabled)
+                    if (e.Control && e.KeyCode == Keys.R && buttonAdvReplace.Enabled)
             {
                 this.OnButtonReplace(sender, e);
                 e.Handled = true;

@@ -556,9 +556,9 @@ namespace MsLily {
             string filePath = "";
             if (sender == buttonSettingsFileBrowse)
             { // lilypond binary
-                // Opens in the folder of the stored path. Path.GetDirectoryName throws on an empty
-                // string or one with invalid path characters.
-                filePath = Path.GetDirectoryName(MSL.msl_LyExe);
+                // Opens in the folder of the stored path, if one is stored. Path.GetDirectoryName
+                // throws on an empty string or one with invalid path characters.
+                filePath = string.IsNullOrEmpty(MSL.msl_LyExe) ? "" : Path.GetDirectoryName(MSL.msl_LyExe);
                 fileName = "lilypond.exe"; // windows only!
                 // This exact title is what openFileDialogSettings_FileOk tests for, so the two
                 // strings must stay identical. The designer's default title differs and would skip
@@ -667,15 +667,17 @@ namespace MsLily {
 
         private void buttonSettingsEditorForegroundColor_Click(object sender, EventArgs e)
         {
-            this.colorDialogSettings.ShowDialog();
-            // Takes the dialog's Color whatever button closed it.
-            textboxEditorSampleText.ForeColor = this.colorDialogSettings.Color;
+            // The dialog is seeded with the current color, and Cancel leaves the sample unchanged.
+            this.colorDialogSettings.Color = textboxEditorSampleText.ForeColor;
+            if (this.colorDialogSettings.ShowDialog() == DialogResult.OK)
+                textboxEditorSampleText.ForeColor = this.colorDialogSettings.Color;
         }
 
         private void buttonSettingsEditorBackgroundColor_Click(object sender, EventArgs e)
         {
-            this.colorDialogSettings.ShowDialog();
-            textboxEditorSampleText.BackColor = this.colorDialogSettings.Color;
+            this.colorDialogSettings.Color = textboxEditorSampleText.BackColor;
+            if (this.colorDialogSettings.ShowDialog() == DialogResult.OK)
+                textboxEditorSampleText.BackColor = this.colorDialogSettings.Color;
         }
 
         /// <summary>

@@ -160,9 +160,9 @@ namespace MsLily
 
         public void Remove(string name, bool propogate = true)
         {
-            // Removing while the index keeps rising skips the entry that slides into slot i, so
-            // two adjacent entries with the same name are not both removed.
-            for (int i = 0; i < Snippets.Count; i++)
+            // Walks from the end, so removing an entry does not skip the one that slides into its
+            // slot, and adjacent entries with the same name are all removed.
+            for (int i = Snippets.Count - 1; i >= 0; i--)
             {
                 if (string.Equals(GetName(Snippets[i]), name))
                 {
@@ -406,7 +406,8 @@ namespace MsLily
                 {
                     if (newsnt != "simple")
                     {
-                        sn = RegexType.Replace(sn, newsnt);
+                        // Only the first match, the tag on the header line, is replaced.
+                        sn = RegexType.Replace(sn, newsnt, 1);
                     }
                     else
                     {
@@ -471,13 +472,12 @@ namespace MsLily
             // flag to avoid refill/resetTypes loop where this method is the first step:
             if (propogatingDefaultWrapper) return;
 
-            // An unknown name is logged but is still stored below, which overwrites the blank set
-            // here.
+            // An unknown name is logged, and the blank is stored below in its place.
             if (!string.IsNullOrEmpty(Name) && string.IsNullOrEmpty(Find(Name)))
             {
                 // if this name is invalid
                 MSL.LogError("MsLilySnippetManager::SetDefaultWrapper()", "Rec'd request for snippet named '" + Name + "', which couldn't be found");
-                MSL.msl_DefaultAdvancedWrapper = "";
+                Name = "";
             }
 
             // store requested value
@@ -565,9 +565,8 @@ namespace MsLily
             {
                 MessageBox.Show(@"Unfortunately, the Snippet Manager could not save your Snippets Library! Please send a bug report and mention error SM_1001.", @"MsLily");
             }
-            // Returns true even when serialization failed. Failure shows only as the message box
-            // and the log.
-            return true;
+            // Returns false when serialization failed, after the message box and the log.
+            return ret;
         }
 
         public void ImportCollection(bool propogate = true)

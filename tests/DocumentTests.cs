@@ -95,9 +95,16 @@ namespace MsLily.Tests
             host.Click(dialog, "buttonSettingsCancel");
             Assert.Equal(22, host.AddIn.msl_LyDefaultStaffSize);
 
+            // Browse opens its file dialog even with no LilyPond path stored.
+            string exe = host.AddIn.msl_LyExe;
+            host.AddIn.msl_LyExe = "";
             host.Ui(() => host.AddIn.ShowSettingsDialog());
             dialog = host.AddIn.winsettings;
-            host.Ui(() => { ((NumericUpDown)HostFixture.Find(dialog, "numericDefaultStaffSize")).Value = 16; ((ListBox)HostFixture.Find(dialog, "listboxUpgradeData")).SelectedIndex = 2; });
+            System.Collections.Generic.List<string> browsed;
+            try { browsed = host.Answering(() => HostFixture.Click(HostFixture.Find(dialog, "buttonSettingsFileBrowse")), DialogResult.Cancel); }
+            finally { host.AddIn.msl_LyExe = exe; }
+            Assert.Contains(browsed, b => b.StartsWith("Select lilypond.exe"));
+            host.Ui(() => { HostFixture.Find(dialog, "textboxLyExe").Text = exe; ((NumericUpDown)HostFixture.Find(dialog, "numericDefaultStaffSize")).Value = 16; ((ListBox)HostFixture.Find(dialog, "listboxUpgradeData")).SelectedIndex = 2; });
             var boxes = host.Click(dialog, "buttonSettingsApply");
             Assert.Contains(boxes, b => b.Contains("settings are lost"));
             Assert.Equal(DocDataUpgradePreference.AlwaysUpgrade, host.AddIn.msl_UserDataUpgradePreference);

@@ -51,13 +51,23 @@ namespace MsLily.Tests
             Assert.Equal("22", host.Ui(() => panel.comboboxStaffSize.Text));
 
             host.Ui(() => panel.textboxCode.Text = "c4 d e f");
+            Click(panel, "buttonRevert");
+            Assert.Equal("c4 e g c", host.Ui(() => panel.textboxCode.Text));
+
+            host.Ui(() => panel.textboxCode.Text = "c4 d e f");
             Click(panel, "buttonReplace");
             Assert.Equal(1, host.Ui(() => doc.InlineShapes.Count));
             Assert.Equal(tag, host.Ui(() => doc.InlineShapes[1].AlternativeText));
-            Assert.Contains("c4 d e f", host.Ui(() => panel.GetVarValue(tag)));
+            string replaced = host.Ui(() => panel.GetVarValue(tag));
+            Assert.Contains("c4 d e f", replaced);
 
-            Click(panel, "buttonRevert");
-            Assert.Equal(host.AddIn.msl_LyTemplate_Simple, host.Ui(() => panel.textboxCode.Text));
+            // After Reset, Replace is off, so Ctrl+R in an editor leaves the selected picture alone.
+            host.Ui(() => doc.InlineShapes[1].Select());
+            Assert.True(host.WaitFor(() => panel.buttonReplace.Enabled));
+            host.Ui(() => panel.panelControls.OnButtonReset(null, null));
+            host.Ui(() => typeof(Control).GetMethod("OnKeyDown", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                .Invoke(panel.textboxCode, new object[] { new KeyEventArgs(Keys.Control | Keys.R) }));
+            Assert.Equal(replaced, host.Ui(() => panel.GetVarValue(tag)));
         }
 
         [Fact]

@@ -44,7 +44,8 @@ namespace MsLily.Tests
             Assert.Equal("26", host.Ui(() => panel.comboboxStaffSize.Text));
             host.Ui(() => panel.textboxAdvCode.Text = "\\score { c }");
             host.Ui(() => panel.SetStaffSizeFromWidget());
-            Assert.Contains("#(set-global-staff-size22)", host.Ui(() => panel.textboxAdvCode.Text));
+            Assert.Contains("#(set-global-staff-size 22)", host.Ui(() => panel.textboxAdvCode.Text));
+            Assert.Contains("#(set-global-staff-size 22)", host.Ui(() => panel.SetStaffSize(10, "\\score { c }")));
         }
 
         [Fact]

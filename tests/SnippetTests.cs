@@ -16,7 +16,7 @@ namespace MsLily.Tests
             MsLilySnippetManager m = host.Ui(() => new MsLilySnippetManager());
             host.Ui(() =>
             {
-                Assert.Equal("% Name: Clef" + System.Environment.NewLine + System.Environment.NewLine + "\\clef bass", m.Add("Clef", SnippetType.Simple, false, "\\clef bass"));
+                Assert.Equal("% Name: Clef" + System.Environment.NewLine + System.Environment.NewLine + "\\clef bass c8[ d]", m.Add("Clef", SnippetType.Simple, false, "\\clef bass c8[ d]"));
                 Assert.StartsWith("% Name: NewSnippet1", m.Add("", SnippetType.Simple, false));
                 Assert.Equal("ClefCOPY", m.Copy("Clef", false));
                 Assert.Equal("ClefCOPY2", m.Copy("ClefCOPY", false));
@@ -31,6 +31,7 @@ namespace MsLily.Tests
                 Assert.Equal(SnippetType.Wrapper, m.Type(m.Find("ClefCOPY")));
                 Assert.Equal(new[] { "ClefCOPY" }, m.GetWrapperNames());
                 Assert.Equal(SnippetType.Advanced, m.Type(m.SetType(m.Find("ClefCOPY"), SnippetType.Advanced, false)));
+                Assert.Contains("c8[ d]", m.Find("ClefCOPY"));
                 Assert.Equal(SnippetType.Simple, m.Type(m.SetType(m.Find("ClefCOPY"), SnippetType.Simple, false)));
                 Assert.Equal("simple", m.TypeString("% Name: Plain"));
 

@@ -18,12 +18,14 @@ namespace MsLily
 
         public void GetDPI()
         {
-            Control control = new Control();
-            DPI = control.CreateGraphics().DpiX;
+            using (Control control = new Control())
+            using (Graphics g = control.CreateGraphics())
+                DPI = g.DpiX;
         }
         public float GetDPI(Control c)
         {
-            return c.CreateGraphics().DpiX;
+            using (Graphics g = c.CreateGraphics())
+                return g.DpiX;
         }
         public int CmToPixels(float cm)
         {

@@ -948,19 +948,17 @@ namespace MsLily
 
             try
             {
-                RegistryKey currentUserKey;
                 // CreateSubKey opens the key or creates it if missing, so the first run writes the
-                // empty key chain.
-                currentUserKey = Registry.CurrentUser.CreateSubKey("Software");
-                currentUserKey = currentUserKey.CreateSubKey("MsLily");
-                currentUserKey = currentUserKey.CreateSubKey(msl_Version);
-                // Stored as the text "True" or "False"; a non-boolean value makes ToBoolean throw,
-                // which is logged and returns 1.
-                string reg = (string)currentUserKey.GetValue("First Run", "" + msl_FirstRun);
-                msl_FirstRun = System.Convert.ToBoolean(reg);
-                // A saved path overrides the path just found in the install registry.
-                msl_LyExe = (string)currentUserKey.GetValue("Lilypond - Path", msl_LyExe);
-                currentUserKey.Close();
+                // empty key chain. The key is closed on every path.
+                using (RegistryKey currentUserKey = Registry.CurrentUser.CreateSubKey(@"Software\MsLily\" + msl_Version))
+                {
+                    // Stored as the text "True" or "False"; a non-boolean value makes ToBoolean throw,
+                    // which is logged and returns 1.
+                    string reg = (string)currentUserKey.GetValue("First Run", "" + msl_FirstRun);
+                    msl_FirstRun = System.Convert.ToBoolean(reg);
+                    // A saved path overrides the path just found in the install registry.
+                    msl_LyExe = (string)currentUserKey.GetValue("Lilypond - Path", msl_LyExe);
+                }
             }
             catch (Exception e)
             {
@@ -974,14 +972,12 @@ namespace MsLily
         {
             try
             {
-                RegistryKey currentUserKey;
-                currentUserKey = Registry.CurrentUser.CreateSubKey("Software");
-                currentUserKey = currentUserKey.CreateSubKey("MsLily");
-                currentUserKey = currentUserKey.CreateSubKey(msl_Version);
-                // Stored as text so LoadSettings can parse it back with ToBoolean.
-                currentUserKey.SetValue("First Run", "" + msl_FirstRun);   // note conversion to string
-                currentUserKey.SetValue("Lilypond - Path", msl_LyExe);
-                currentUserKey.Close();
+                using (RegistryKey currentUserKey = Registry.CurrentUser.CreateSubKey(@"Software\MsLily\" + msl_Version))
+                {
+                    // Stored as text so LoadSettings can parse it back with ToBoolean.
+                    currentUserKey.SetValue("First Run", "" + msl_FirstRun);   // note conversion to string
+                    currentUserKey.SetValue("Lilypond - Path", msl_LyExe);
+                }
             }
             catch (Exception e)
             {
@@ -1000,12 +996,14 @@ namespace MsLily
 
                 Log(LogLevels.StartupMonitor, "GetLilyPondPathFromRegistry(): opening SOFTWARE\\LilyPond");
                 RegistryKey lilypond = hklm.OpenSubKey(@"SOFTWARE\LilyPond");
-                if(lilypond == null) { LogError("GetLilyPondPathFromRegistry()", "OpenSubkey() failed - key is null."); return; }
+                if(lilypond == null) { hklm.Close(); LogError("GetLilyPondPathFromRegistry()", "OpenSubkey() failed - key is null."); return; }
 
                 Log(LogLevels.StartupMonitor, "GetLilyPondPathFromRegistry(): read Install_Dir");
                 // Appends a backslash; an Install_Dir that already ends in one leaves a doubled
                 // separator, which Windows paths tolerate.
                 msl_LyRoot = (string)lilypond.GetValue("Install_Dir", msl_LyRoot) + @"\";
+                lilypond.Close();
+                hklm.Close();
                 Log(LogLevels.StartupMonitor, "GetLilyPondPathFromRegistry(): found! LilyPond installed in " + msl_LyRoot);
             }
             catch (Exception e)
@@ -1153,6 +1151,7 @@ namespace MsLily
                 currentUserKey = Registry.CurrentUser.CreateSubKey("Software");
                 // The false argument means a missing key does not throw.
                 currentUserKey.DeleteSubKeyTree("MsLily", false);
+                currentUserKey.Close();
                 msl_FirstRun = true;
                 // Reloads the defaults in memory; LoadSettings's CreateSubKey calls recreate the
                 // empty key at once.

@@ -332,6 +332,7 @@ namespace MsLily
             Log(LogLevels.Testing, "  paste image (Ribbon: Paste)");
             r = newDocPanel.Doc.Range(1, 1);
             r.EndOf(WdUnits.wdParagraph, WdMovementType.wdMove);
+            r.Select();
             Application.CommandBars.ExecuteMso("Paste");
             if (newDocPanel.Doc.InlineShapes.Count != 3) { Log(LogLevels.Testing, "  failed: on Ribbon Button Paste - shape was not pasted into doc as expected."); return false; }
             if (!Test_ValidateImage(newDocPanel, newDocPanel.Doc.InlineShapes[3], imgcode, "", staffsize)) { return false; }
@@ -340,13 +341,14 @@ namespace MsLily
             Log(LogLevels.Testing, "  cut image (MsLilyDoc::CopyCutSelected_EXPERIMENTAL())");
             int imgcount = newDocPanel.Doc.InlineShapes.Count;
             newDocPanel.Doc.InlineShapes[1].Select();
+            // The tag is read before the cut takes the image away.
+            buftag = newDocPanel.GetImgTag(newDocPanel.Doc.InlineShapes[1]);
             newDocPanel.CopyCutSelected_EXPERIMENTAL( true); // cut == true
             // check clipbuf content
             Log(LogLevels.Testing, "  check clipbuf content");
             clipbuf.TryGetValue("ImgCount", out buftest);
             if (buftest != "1") { Log(LogLevels.Testing, "  failed: on InlineShape.Select(), clipbuf contains " + buftest + " entries instead of one."); return false; }
             // check image, tag, variable
-            buftag = newDocPanel.GetImgTag(newDocPanel.Doc.InlineShapes[1]);
             bufvar = newDocPanel.GetVarValue(buftag);
             bufcode = "";
             hastag = clipbuf.TryGetValue(buftag, out bufcode);
@@ -369,13 +371,13 @@ namespace MsLily
             Log(LogLevels.Testing, "  cut image (Ribbon: Cut)");
             imgcount = newDocPanel.Doc.InlineShapes.Count;
             newDocPanel.Doc.InlineShapes[1].Select();
+            buftag = newDocPanel.GetImgTag(newDocPanel.Doc.InlineShapes[1]);
             Application.CommandBars.ExecuteMso("Cut");
             // check clipbuf content
             Log(LogLevels.Testing, "  check clipbuf content");
             clipbuf.TryGetValue("ImgCount", out buftest);
             if (buftest != "1") { Log(LogLevels.Testing, "  failed: on InlineShape.Select(), clipbuf contains " + buftest + " entries instead of one."); return false; }
             // check image, tag, variable
-            buftag = newDocPanel.GetImgTag(newDocPanel.Doc.InlineShapes[1]);
             bufvar = newDocPanel.GetVarValue(buftag);
             bufcode = "";
             hastag = clipbuf.TryGetValue(buftag, out bufcode);
@@ -389,6 +391,7 @@ namespace MsLily
             Log(LogLevels.Testing, "  attempting paste (VSTO Paste: Selection.Paste())");
             r = newDocPanel.Doc.Range(1, 1);
             r.EndOf(WdUnits.wdParagraph, WdMovementType.wdMove);
+            r.Select();
             Application.CommandBars.ExecuteMso("Paste");
             if (newDocPanel.Doc.InlineShapes.Count != imgcount) { Log(LogLevels.Testing, "  failed: on Ribbon Button Paste - shape was not cut/pasted into doc as expected."); Log(LogLevels.Testing, "  imgcount is, expected: " + newDocPanel.Doc.InlineShapes.Count + ", " + imgcount); return false; }
             if (!Test_ValidateImage(newDocPanel, newDocPanel.Doc.InlineShapes[2], imgcode, "", staffsize)) { return false; }

@@ -156,9 +156,8 @@ namespace MsLily
             try
             {
                 newpanel = new MsLilyDoc(doc, Application, this.Application.ActiveWindow);
-                // If the MsLilyDoc constructor throws, nothing is added, yet the method still
-                // reports true below, so callers cannot rely on the return value to mean a panel
-                // exists.
+                // If the MsLilyDoc constructor throws, nothing is added and the method reports
+                // false.
                 docpanels.Add(newpanel);
             }
             catch (Exception e)
@@ -168,6 +167,7 @@ namespace MsLily
                 Log(LogLevels.PanelMonitor, "  doc = " + doc);
                 Log(LogLevels.PanelMonitor, "  Application = " + Application);
                 Log(LogLevels.PanelMonitor, "  newpanel = " + newpanel);
+                return false;
             }
             Log(LogLevels.PanelMonitor, "AddPanel(): ends. Allocated new panel.");
             return true;

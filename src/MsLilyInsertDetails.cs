@@ -59,23 +59,26 @@ namespace MsLily
         private string RangeToXML(Word.Range rng)
         {
             string xml="";
+            Word.Bookmark b = null;
             try
             {
                 // The tick count makes the bookmark name unique, so IndexOf finds this bookmark
                 // and not an earlier one.
                 string mkr = "DNDTumblerData" + DateTime.Now.Ticks;
-                Word.Bookmark b = rng.Document.Bookmarks.Add(mkr,rng);
+                b = rng.Document.Bookmarks.Add(mkr,rng);
                 string pkg = rng.Document.WordOpenXML;
                 int start = pkg.IndexOf(mkr);
                 int end = pkg.IndexOf("</w:r>", start+1);
                 xml = pkg.Substring(start, end-start);
-                // The bookmark is removed only after the markup is read. If an earlier line
-                // throws, it stays in the document.
-                b.Delete();
             }
             catch
             {
 
+            }
+            finally
+            {
+                // The bookmark is removed after the markup is read, even if reading it failed.
+                if (b != null) b.Delete();
             }
             return xml;
         }
@@ -249,21 +252,25 @@ namespace MsLily
         private string RangeToXML(Word.Range rng)
         {
             string xml="";
+            Word.Bookmark b = null;
             try
             {
                 string mkr = "DNDTumblerData" + DateTime.Now.Ticks;
-                Word.Bookmark b = rng.Document.Bookmarks.Add(mkr,rng);
+                b = rng.Document.Bookmarks.Add(mkr,rng);
                 string pkg = rng.Document.WordOpenXML;
                 int start = pkg.IndexOf(mkr);
                 start = pkg.IndexOf("<w:r ",start);
                 int end = pkg.IndexOf("</w:r>", start+1);
                 end+=6;
                 xml = pkg.Substring(start, end-start);
-                b.Delete();
             }
             catch
             {
 
+            }
+            finally
+            {
+                if (b != null) b.Delete();
             }
             return xml;
         }
@@ -344,14 +351,15 @@ namespace MsLily
                     // get inserted range
                     Microsoft.Office.Interop.Word.Document doc=app.ActiveDocument;
                     // The inserted range is taken as the sellen characters just before the cursor,
-                    // which assumes the paste left the cursor at its end.
-                    rng = doc.Range(app.Selection.Start-eventdetails.sellen,app.Selection.Start);
+                    // which assumes the paste left the cursor at its end. An unknown (-1) or stale
+                    // length is kept between 0 and the cursor position.
+                    rng = doc.Range(app.Selection.Start-Math.Max(0,Math.Min(eventdetails.sellen,app.Selection.Start)),app.Selection.Start);
                     eventdetails.XML = RangeToXML(rng);
+                    // dest is set before the event is raised, so handlers see the document pasted
+                    // into.
+                    eventdetails.dest = sel.Document.Name;
                     if (pasteEventHandlers!=null) pasteEventHandlers(this,eventdetails);
                     Reset();
-                    // dest is set after Reset and after the event is raised, so handlers see the
-                    // previous destination.
-                    eventdetails.dest = sel.Document.Name;
                     return true;
                 }
                 break;

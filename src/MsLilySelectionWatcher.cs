@@ -103,7 +103,8 @@ namespace MsLily
                 return;
             }
 
-            // manage other objects in here
+            // manage other objects in here; the polling loop ends at its next check
+            Stop();
             bgnd_SelectionMonitor.Dispose();
 
             disposed = true;
@@ -140,18 +141,20 @@ namespace MsLily
         }
 
         /// <summary>
-        /// Setting stopwatching back to false right away means the running loop may never see the
-        /// stop. RunWorkerAsync throws if the worker is still busy.
+        /// Waits, handling the UI thread's messages, until the running loop has seen the stop,
+        /// since RunWorkerAsync throws while the worker is still busy.
         /// </summary>
         public void Restart()
         {
             Stop();
-            stopwatching = false;
+            while (bgnd_SelectionMonitor.IsBusy)
+                System.Windows.Forms.Application.DoEvents();
             Start();
         }
 
         public void Start()
         {	// this is pretty important!
+            stopwatching = false;
             // Installs the Windows Forms context on the calling thread before starting, so the
             // BackgroundWorker raises ProgressChanged on that UI thread.
             System.Threading.SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
@@ -324,10 +327,12 @@ namespace MsLily
                  * a doc change then selection event must follow with a change in rec.count.
                  * rec.count needs to have changed with reference to the prev.
                  */
+                // The shapes are counted in the document the drag came from, recorded in the
+                // document change.
                 Document prevdoc=null;
                 foreach (Document doc in app.Documents)
                 {
-                    if (string.Equals(doc.FullName,prev.fullname))
+                    if (string.Equals(doc.FullName,prev.prevfullname))
                     {
                         prevdoc=doc;
                         break;

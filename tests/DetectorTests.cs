@@ -29,7 +29,8 @@ namespace MsLily.Tests
                 doc.Range(0, 0).InsertAfter("abcdefgh");
                 PasteTumbler paste = new PasteTumbler(app);
                 InsertDetails fired = null;
-                paste.PasteEvent += (s, d) => fired = d;
+                string dest = null;
+                paste.PasteEvent += (s, d) => { fired = d; dest = d.dest; };
 
                 doc.Range(0, 2).Select();
                 paste.Tumble(InsertStepType.RibbonCopyCut);
@@ -42,6 +43,7 @@ namespace MsLily.Tests
                 doc.Range(7, 7).Select();
                 Assert.True(paste.Tumble(InsertStepType.SelectionChange));
                 Assert.Contains("fg", fired.XML);
+                Assert.Equal(doc.Name, dest);
             });
         }
 
@@ -72,6 +74,18 @@ namespace MsLily.Tests
                 Assert.False(drag.Tumble(InsertStepType.DocumentChange, b.ActiveWindow.Selection));
                 Assert.False(drag.Tumble(InsertStepType.DocumentChange, b.ActiveWindow.Selection));
             });
+        }
+
+        [Fact]
+        public void SelectionWatcher_RestartedWhileRunning_GoesOnReporting()
+        {
+            Word.Document doc = host.NewDocument("abc").doc;
+            MsLilySelectionWatcher watcher = host.Ui(() => new MsLilySelectionWatcher(host.Session.App));
+            int reports = 0;
+            watcher.ProgressChanged += (s, e) => reports++;
+            host.Ui(() => { watcher.Start(); watcher.Restart(); doc.Range(1, 2).Select(); });
+            Assert.True(host.WaitFor(() => reports > 0));
+            host.Ui(() => watcher.Dispose());
         }
     }
 }

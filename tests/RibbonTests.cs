@@ -105,9 +105,13 @@ namespace MsLily.Tests
         {
             var (a, tag) = CopiedTemplate("menubutton0");
             var (b, pb) = host.NewDocument();
+            // The selection watcher sees the drag reach b before the drop, as in Word.
+            string switched = "-> " + b.FullName + System.Environment.NewLine;
+            Assert.True(host.WaitFor(() => host.AddIn.GetSelectionWatcherLog().Contains(switched)));
             host.Ui(() => host.Session.MovePicture(a.InlineShapes[1], b));
             Assert.True(host.WaitFor(() => pb.VarExists(tag)));
             Assert.Equal(0, host.Ui(() => a.InlineShapes.Count));
+            Assert.True(host.WaitFor(() => { string log = host.AddIn.GetSelectionWatcherLog(); return log.Substring(log.LastIndexOf(switched)).Contains("Reporting DND."); }));
         }
     }
 }

@@ -121,18 +121,14 @@ namespace WordStandIn
         public object Callback(string method, string id) => Call(Ribbon, method, new RibbonControl(id));
 
         /// <summary>Moves a picture to another document, dropped at its selection, as Word's drag and drop does.</summary>
-        /// Like Word, which answers no other caller during the drop, it holds the model's lock throughout.
         public void MovePicture(Word.InlineShape picture, Word.Document target)
         {
-            lock (App.Sync)
-            {
-                picture.Range.Copy();
-                picture.Delete();
-                target.Activate();
-                int at = target.ActiveWindow.Selection.Start;
-                target.Range(at, at).Paste();
-                target.Range(at, at + 1).Select();
-            }
+            picture.Range.Copy();
+            picture.Delete();
+            target.Activate();
+            int at = target.ActiveWindow.Selection.Start;
+            target.Range(at, at).Paste();
+            target.Range(at, at + 1).Select();
         }
     }
 

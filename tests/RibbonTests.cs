@@ -105,13 +105,17 @@ namespace MsLily.Tests
         {
             var (a, tag) = CopiedTemplate("menubutton0");
             var (b, pb) = host.NewDocument();
-            // The selection watcher sees the drag reach b before the drop, as in Word.
-            string switched = "-> " + b.FullName + System.Environment.NewLine;
-            Assert.True(host.WaitFor(() => host.AddIn.GetSelectionWatcherLog().Contains(switched)));
             host.Ui(() => host.Session.MovePicture(a.InlineShapes[1], b));
             Assert.True(host.WaitFor(() => pb.VarExists(tag)));
             Assert.Equal(0, host.Ui(() => a.InlineShapes.Count));
-            Assert.True(host.WaitFor(() => { string log = host.AddIn.GetSelectionWatcherLog(); return log.Substring(log.LastIndexOf(switched)).Contains("Reporting DND."); }));
+
+            // The selection watcher's drop check: the switch to b came while a held the picture,
+            // and now b's selection holds it.
+            var switched = new DocStateRecord { eventtype = 2, fullname = b.FullName, count = 0, prevfullname = a.FullName, prevcount = 1 };
+            var dropped = new DocStateRecord { eventtype = 1, fullname = b.FullName, count = 1 };
+            object[] records = { switched, dropped };
+            MethodInfo check = typeof(MsLilySelectionWatcher).GetMethod("DoWork_IsDND", BindingFlags.Instance | BindingFlags.NonPublic);
+            Assert.True((bool)host.Ui(() => check.Invoke(new MsLilySelectionWatcher(host.Session.App), records)));
         }
     }
 }

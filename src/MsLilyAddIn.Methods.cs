@@ -9,13 +9,10 @@ using Microsoft.Win32;
 
 namespace MsLily
 {
-    /* *****************************
-     *  Beginning of Code-004001   *
-     *******************************/
     public sealed partial class MsLilyAddIn
     {
         /* *****************************************************
-         *  Begin code 007208: MsLily Handlers: Control panel ** 
+         *  MsLily Handlers: Control panel ** 
          ********************************************************/
 
         public void Handler_WindowActivate(Word.Document doc, Word.Window w)
@@ -273,7 +270,7 @@ namespace MsLily
         }
 
         /* *****************************************************
-         *  Begin code 007001: MsLily methods - compiler interface *
+         *  MsLily methods - compiler interface *
          ********************************************************/
 
         public bool CheckLilyPondPath(string filename)
@@ -531,7 +528,7 @@ namespace MsLily
         }
 
         /* *****************************************************
-         *  Begin code 007205: MsLily methods - utility      *
+         *  MsLily methods - utility      *
          ********************************************************/
 
         public void SetupToolTips(Control c, DisplayTools display, ToolTip tt)
@@ -574,7 +571,7 @@ namespace MsLily
                 Log(LogLevels.ToolTips, "MsLily::AssignToolTips(): missing resource for " + c.Name + NL + "Exception: " + ex.Message);
             }
         }        /* *****************************************************
- *  Begin code 007214: MsLily methods - snippet management *
+ *  MsLily methods - snippet management *
  ********************************************************/
 
         public int LoadTemplates()
@@ -854,7 +851,7 @@ namespace MsLily
 
 
         /* *****************************************************
-         *  Begin code 007202: MsLily methods - settings  *
+         *  MsLily methods - settings  *
          ********************************************************/
 
         private int LoadSettings()
@@ -1015,7 +1012,7 @@ namespace MsLily
         }
 
         /* *****************************************************
-         *  Begin code 007205: MsLily methods - diagnostics **
+         *  MsLily methods - diagnostics **
          ********************************************************/
 
         public void ShowSettingsDialog()

@@ -4,9 +4,6 @@ using System;
 
 namespace MsLily
 {
-    /* *****************************
-     *  Beginning of Code-004003   *
-     *******************************/
     public sealed partial class MsLilyAddIn
     {
         private AddInHelper comAddinObject;
@@ -120,7 +117,7 @@ namespace MsLily
         /// </summary>
         private object missing = System.Type.Missing;
         /* *****************************************************
-         *  Begin code 007005: MsLily properties: managed fields *
+         *  MsLily properties: managed fields *
          ********************************************************/
 
         public MsLilySettings winsettings

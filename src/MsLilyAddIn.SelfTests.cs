@@ -3,13 +3,10 @@ using System;
 
 namespace MsLily
 {
-    /* *****************************
-     *  Beginning of Code-004006   *
-     *******************************/
     public sealed partial class MsLilyAddIn
     {
         /* *****************************************************
-         *  Begin code 007006: MsLily methods - DND support  *
+         *  MsLily methods - DND support  *
          ********************************************************/
 
         public bool Find_CodeForImage(string tag, string srcDocGUID, ref string code)

@@ -2,9 +2,6 @@ using System;
 
 namespace MsLily
 {
-    /* *****************************
-  *  Beginning of Code-004004   *
-  *******************************/
     [Microsoft.VisualStudio.Tools.Applications.Runtime.StartupObjectAttribute(0)]
     [System.Security.Permissions.PermissionSet(System.Security.Permissions.SecurityAction.Demand, Name = "FullTrust")]
     public sealed partial class MsLilyAddIn : Microsoft.Office.Tools.AddInBase
@@ -116,7 +113,7 @@ namespace MsLily
 
 
         /* *****************************************************
-         *  Begin code 007003: MsLily methods - docpanel      *
+         *  MsLily methods - docpanel      *
          *                            management              *
          ********************************************************/
 

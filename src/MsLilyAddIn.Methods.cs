@@ -231,8 +231,8 @@ namespace MsLily
                     insdet.src = doc.prevfullname;
                     // The XML is taken from the recorded start/end positions, not from the current
                     // selection, so it reflects where the drop landed.
-                    Word.Range doctortext = currpanel.Doc.Range((object)doc.selstart, (object)doc.selend);
-                    insdet.XML = currpanel.GetRangeXML(doctortext);
+                    Word.Range droprange = currpanel.Doc.Range(doc.selstart, doc.selend);
+                    insdet.XML = currpanel.GetRangeXML(droprange);
                     Handler_DNDEvent(null, insdet);
                 }
                 catch (Exception ex)
@@ -437,10 +437,10 @@ namespace MsLily
                 // stdout is redirected but not read here.
                 string lyerr = lyexe.StandardError.ReadToEnd();
                 lyexe.WaitForExit();
-                int lyout = lyexe.ExitCode;
+                int lyexit = lyexe.ExitCode;
                 lyexe.Close();
 
-                if (lyout != 0)
+                if (lyexit != 0)
                 {
                     Log(LogLevels.CompileLyCode, "CompileLyCode(): parsing lilypond output - find [Parsing...]");
                     string errHead = "Parsing..." + Environment.NewLine;

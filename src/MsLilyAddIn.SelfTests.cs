@@ -436,7 +436,7 @@ namespace MsLily
             if (DupDocPanel == null) { Log(LogLevels.Testing, "ERROR: created new doc, but couldn't find attached panel. Halting."); return false; }
 
             string lilycodebits = "abcdefg";
-            System.Random randomString = new System.Random();
+            System.Random random = new System.Random();
             DisableHandlerSelectionChange = true;
             for (int i = 0; i < 12; i++)
             {
@@ -447,7 +447,7 @@ namespace MsLily
                 {
                     // Next(7) gives 0–6, an index into "abcdefg", so one pitch letter followed by
                     // "4 ".
-                    testncode += lilycodebits.Substring(randomString.Next(7), 1) + "4 ";
+                    testncode += lilycodebits.Substring(random.Next(7), 1) + "4 ";
                 }
                 DupDocPanel.textboxCode.Text =  testncode;
                 DupDocPanel.OnPanelButtonInsert();

@@ -494,10 +494,10 @@ namespace MsLily
                 }
 
                 // Sometimes you get images that have correct image names, but lack vars
-                string hello_lilypond = MSL.msl_LyTemplate_SimpleSnippetWrapper;
+                string placeholdercode = MSL.msl_LyTemplate_SimpleSnippetWrapper;
                 // The placeholder code is the simple snippet wrapper with a commented note in place of
                 // the simple code. It is wrapped so LoadImageIntoPanel splits it like any other image.
-                hello_lilypond = hello_lilypond.Replace(MSL.msl_LyTag_SimpleCodePlaceholder, MSL.msl_LyTag_SimpleCodeWrapper + NL + "% The code for this image is gone!" + NL + "% This is a major error - MsLily is very sorry =(" + NL + "% This code has been left as a placeholder." + NL + MSL.msl_LyTag_SimpleCodeWrapper);
+                placeholdercode = placeholdercode.Replace(MSL.msl_LyTag_SimpleCodePlaceholder, MSL.msl_LyTag_SimpleCodeWrapper + NL + "% The code for this image is gone!" + NL + "% This is a major error - MsLily is very sorry =(" + NL + "% This code has been left as a placeholder." + NL + MSL.msl_LyTag_SimpleCodeWrapper);
 
                 if (AltTextNaming)
                 {
@@ -538,7 +538,7 @@ namespace MsLily
                                     // An image with a tag but no variable gets placeholder code, so
                                     // opening it in the editor still has something to show.
                                     newname = GetNewImageTag();
-                                    PushVar(newname, hello_lilypond);
+                                    PushVar(newname, placeholdercode);
                                 }
 
                                 isho.AlternativeText = newname;
@@ -581,7 +581,7 @@ namespace MsLily
                                 {
                                     // No var, needs one
                                     newname = GetNewImageTag();
-                                    PushVar(newname, hello_lilypond);
+                                    PushVar(newname, placeholdercode);
                                 }
 
                                 psho.AlternativeText = newname;
@@ -722,7 +722,7 @@ namespace MsLily
             }
         }
 
-        private void Write_DocGUDAndDataStorageVersion()
+        private void Write_DocGUIDAndDataStorageVersion()
         {
             try
             {
@@ -757,7 +757,7 @@ namespace MsLily
             }
             catch (Exception e)
             {
-                MSL.LogError("MsLilyDoc::Write_DocGUID()", "Write_DocGUDAndDataStorageVersion() failed: " + e.Message);
+                MSL.LogError("MsLilyDoc::Write_DocGUID()", "Write_DocGUIDAndDataStorageVersion() failed: " + e.Message);
             }
         }
 
@@ -774,7 +774,7 @@ namespace MsLily
 
             if (write)
             {
-                Write_DocGUDAndDataStorageVersion();
+                Write_DocGUIDAndDataStorageVersion();
             }
         }
 
@@ -2347,7 +2347,7 @@ namespace MsLily
 
         #endregion Menu_Operations
 
-        #region Button_Envent
+        #region Button_Events
 
         public bool OnPanelButtonInsert()
         {
@@ -2355,10 +2355,10 @@ namespace MsLily
 
             // Collapse the selection to its end and use that as the insertion point
             Microsoft.Office.Interop.Word.Selection s = app.Selection;
-            object optinals = Microsoft.Office.Interop.Word.WdCollapseDirection.wdCollapseEnd;
+            object direction = Microsoft.Office.Interop.Word.WdCollapseDirection.wdCollapseEnd;
                 // Collapsing to the end means the new image goes after any selected text instead
                 // of replacing it.
-                s.Collapse(ref optinals);
+                s.Collapse(ref direction);
             // A Duplicate is taken so later selection changes, such as selecting the new image, do
             // not move the insertion point.
             Microsoft.Office.Interop.Word.Range insertionpoint = app.Selection.Range.Duplicate;
@@ -2511,16 +2511,16 @@ namespace MsLily
         private string ReplaceMissingVariable(string varname)
         {
             // Generate placeholder value
-            string hello_lilypond = MSL.msl_LyTemplate_SimpleSnippetWrapper;
-            hello_lilypond = hello_lilypond.Replace(MSL.msl_LyTag_SimpleCodePlaceholder, MSL.msl_LyTag_SimpleCodeWrapper + NL + "% The code for this image is gone!" + NL + "% This is a major error - MsLily is very sorry =(" + NL + "% This code has been left as a placeholder." + NL + MSL.msl_LyTag_SimpleCodeWrapper);
+            string placeholdercode = MSL.msl_LyTemplate_SimpleSnippetWrapper;
+            placeholdercode = placeholdercode.Replace(MSL.msl_LyTag_SimpleCodePlaceholder, MSL.msl_LyTag_SimpleCodeWrapper + NL + "% The code for this image is gone!" + NL + "% This is a major error - MsLily is very sorry =(" + NL + "% This code has been left as a placeholder." + NL + MSL.msl_LyTag_SimpleCodeWrapper);
 
             // The placeholder is returned even if it could not be stored, so the editor still gets
             // something to load.
-            if (!PushVar(varname, hello_lilypond))
+            if (!PushVar(varname, placeholdercode))
             {
                 MSL.LogError("MsLilyDoc::Read_CodeFromDocVar()", "Ok, even worse - Is couldn't attach the default Ly code! Sorry about this, too.");
             }
-            return hello_lilypond;
+            return placeholdercode;
          }
 
         // Reads the code behind an image, optionally attaching placeholder code when the variable is missing

@@ -370,10 +370,10 @@ namespace MsLily
             return false;
         }
 
-        public void Handler(EventHandler<InsertDetails> dndhandler)
+        public void Handler(EventHandler<InsertDetails> pastehandler)
         {
             // This replaces every existing handler, unlike the += used by InsertionTumbler.
-            pasteEventHandlers = dndhandler;
+            pasteEventHandlers = pastehandler;
         }
     }
 

@@ -20,15 +20,15 @@ namespace MsLily
     public class MsLilyRibbon : Microsoft.Office.Core.IRibbonExtensibility
     {
         private Microsoft.Office.Core.IRibbonUI ribbon;
-        private List<MsLilyTemplate> tl_;
-        public List<MsLilyTemplate> tl
+        private List<MsLilyTemplate> templates_;
+        public List<MsLilyTemplate> templates
         {
-            get { return tl_; }
+            get { return templates_; }
         }
 
         public MsLilyRibbon(List<MsLilyTemplate> templates)
         {
-            tl_ = templates;
+            templates_ = templates;
         }
 
         #region IRibbonExtensibility Members
@@ -42,7 +42,7 @@ namespace MsLily
 
         public List<MsLilyTemplate> Templates()
         {
-            return tl_;
+            return templates_;
         }
 
 
@@ -142,7 +142,7 @@ namespace MsLily
         }
 
         /// <summary>
-        /// Built in tl_ order so that ids line up with list indexes. Labels are XML-escaped so
+        /// Built in templates_ order so that ids line up with list indexes. Labels are XML-escaped so
         /// names containing &amp; or " keep the markup valid.
         /// </summary>
         public string GetDynamicMenuContent(Microsoft.Office.Core.IRibbonControl c)
@@ -155,7 +155,7 @@ namespace MsLily
             ret += "<menuSeparator id=\"separator\" />";
 
             int counter = 0;
-            foreach (MsLilyTemplate item in tl_)
+            foreach (MsLilyTemplate item in templates_)
             {
                 ret = ret + Environment.NewLine + "<button id=\"menubutton" + counter + "\" label=\""
                     + System.Security.SecurityElement.Escape(item.name) + "\" onAction=\"OnMenuItem\"/>";
@@ -167,7 +167,7 @@ namespace MsLily
 
         public void Update(List<MsLilyTemplate> templates)
         {
-            tl_ = templates;
+            templates_ = templates;
             // Makes Word call GetDynamicMenuContent again with the new list.
             ribbon.Invalidate();
         }

@@ -33,15 +33,13 @@ namespace MsLily
         public bool MsLilyAddIn_15_FindMsLilyDoc(Document doc)
         {
             MsLilyDoc foundDoc = null;
-            bool retCode = Globals.MsLilyAddIn.FindMsLilyDoc(doc, ref foundDoc);
-            return retCode;
+            return Globals.MsLilyAddIn.FindMsLilyDoc(doc, ref foundDoc);
         }
 
         public bool MsLilyAddIn_20_FindMsLilyDoc(string docname)
         {
             MsLilyDoc foundDoc = null;
-            bool retCode = Globals.MsLilyAddIn.FindMsLilyDoc(docname, ref foundDoc);
-            return retCode;
+            return Globals.MsLilyAddIn.FindMsLilyDoc(docname, ref foundDoc);
         }
 
         /// <summary>

@@ -554,8 +554,7 @@ namespace MsLily
         {
             try
             {
-                string tt_content = "";
-                tt_content = MsLily.Resources.MsLily_EN.ResourceManager.GetString("ToolTipText_" + c.Name);
+                string tt_content = MsLily.Resources.MsLily_EN.ResourceManager.GetString("ToolTipText_" + c.Name);
                 if (!string.IsNullOrEmpty(tt_content))
                 {
                     // wrap the tooltip text so it's only as wide as the widest control on the panel:

@@ -505,8 +505,7 @@ namespace MsLily
                     {
                         foreach (Microsoft.Office.Interop.Word.InlineShape isho in doc.InlineShapes)
                         {
-                            string altname = "";
-                            altname = isho.AlternativeText;
+                            string altname = isho.AlternativeText;
 
                             if (IsMsLilyImage(altname))
                             {
@@ -550,8 +549,7 @@ namespace MsLily
                     {
                         foreach (Microsoft.Office.Interop.Word.Shape psho in doc.Shapes)
                         {
-                            string altname = "";
-                            altname = psho.AlternativeText;
+                            string altname = psho.AlternativeText;
 
                             if (IsMsLilyImage(altname))
                             {
@@ -995,8 +993,7 @@ namespace MsLily
                     {
                         // A value that does not parse returns -2, which keeps it apart from -1,
                         // "not present".
-                        int docmax = (int)Convert.ToInt64(var.Value);
-                        return docmax;
+                        return (int)Convert.ToInt64(var.Value);
                     }
                 }
             }
@@ -1018,7 +1015,7 @@ namespace MsLily
             {
                 foreach (Variable var in doc.Variables)
                 {
-                    if (string.Equals(var.Name, MSL.msl_VarNameHead + "DocGUID"))
+                    if (string.Equals(var.Name, MSL.msl_VarName_DocGUID))
                     {
                         DocGUID = var.Value;
                         return 0;
@@ -1445,8 +1442,7 @@ namespace MsLily
                 // of the tag when there is no second underscore. For a tag whose head ends in an
                 // underscore, followed by "12_abc", iname points at "1", ispan at "2", and the
                 // substring is "12". A non-numeric span throws, and the catch turns that into -1.
-                int index = (int)Convert.ToInt64(tag.Substring(iname, ispan - iname + 1));
-                return index;
+                return (int)Convert.ToInt64(tag.Substring(iname, ispan - iname + 1));
             }
             catch
             {
@@ -1470,7 +1466,7 @@ namespace MsLily
             // The version 1 GUID variable, stored under the alt text head, is moved to the name
             // head. The index maximum is dropped, and then the current version's variables are
             // written.
-            RenameVariable(MSL.msl_VarAltTextHead + "DocGUID", MSL.msl_VarNameHead + "DocGUID");
+            RenameVariable(MSL.msl_VarAltTextName_DocGUID, MSL.msl_VarName_DocGUID);
             RemoveVariable(MSL.msl_VarName_ImgVarIndexMax);
 
             DocDataStorageVersion = MSL.msl_DataStorageVersion;
@@ -2551,13 +2547,9 @@ namespace MsLily
 
             IEnumerable<Variable> vars = doc.Variables.Cast<Variable>().Where(variable => variable.Name == tag).Take(1);
 
-            string buf;
-
             foreach (Variable var in vars)
             {
-                buf = "";
-                buf = var.Value;
-                return buf;
+                return var.Value;
             }
 
             return "";

@@ -338,8 +338,7 @@ namespace MsLily
 
                 MSL.Log(LogLevels.PanelMonitor, "MsLilyPanel::LayoutFlowStaffSize(): place flowLayoutStaffSize at " + x + "," + y);
 
-                Point help = new Point();
-                help = new Point(x, y);
+                Point help = new Point(x, y);
                 this.checkboxToolTips.Location = help;
 
                 help.X = help.X - spPix - flowLayoutStaffSize.Width;
@@ -1206,8 +1205,6 @@ namespace MsLily
         /// </summary>
         private void UnmarkSelectedImages_Linear(Selection sel)
         {
-            int trimCount = MSL.msl_CopyText.Length;
-
             foreach (Microsoft.Office.Interop.Word.Shape s in sel.Range.ShapeRange)
             {
                 try

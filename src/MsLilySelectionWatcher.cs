@@ -77,8 +77,7 @@ namespace MsLily
             app = App;
             frequency = pollfreq;
             history = new Stack<DocStateRecord>();
-            DocStateRecord dsr0 = new DocStateRecord();
-            history.Push(dsr0);
+            history.Push(new DocStateRecord());
             logQueue = new Queue<string>();
             logQueue.Enqueue("Begin MsLilySelectionWatcher log (default content at object creation.)" + Environment.NewLine);
             bgnd_SelectionMonitor = new BackgroundWorker();

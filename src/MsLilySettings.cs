@@ -183,8 +183,8 @@ namespace MsLily {
                 Point pt = new Point(display.CmToPixels(spacingUnit), display.CmToPixels(spacingUnit) * 2);
                 tabControlSettings.Location = pt;
                 // too small:
-                int newWidth = display.CmToPixels((float)spacingUnit * 200f);
-                int newHeight = display.CmToPixels((float)spacingUnit * 130f);
+                int newWidth = display.CmToPixels(spacingUnit * 200f);
+                int newHeight = display.CmToPixels(spacingUnit * 130f);
                 Size newSize = new Size(newWidth, newHeight);
                 tabControlSettings.Size = newSize;
                 MSL.Log(LogLevels.WindowSettings,

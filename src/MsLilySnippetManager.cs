@@ -605,8 +605,7 @@ namespace MsLily
             {
                 // On failure, the previous Snippets collection is kept.
                 Snippets = (StringCollection)formatter.Deserialize(stream);
-                string msg = "  Snippets read: " + Snippets.Count;
-                MSL.Log(LogLevels.SnippetManager, msg);
+                MSL.Log(LogLevels.SnippetManager, "  Snippets read: " + Snippets.Count);
             }
             catch
             {
